@@ -1,0 +1,146 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace ZALNENO
+{
+    public class ArqInfo : IDisposable
+    {
+        private unsafe _ARQinfo* LogItems;
+        private int length;
+
+        public unsafe ArqInfo(byte[] ByteArray, int offset) {
+            LogItems = (_ARQinfo*)Marshal.AllocHGlobal(24).ToPointer();
+            length = 12;
+            FillBlockFromArray(ByteArray, offset);
+        }
+
+        public unsafe ArqInfo() {
+            LogItems = (_ARQinfo*)Marshal.AllocHGlobal(24).ToPointer();
+            length = 12;
+        }
+
+        public static int SizeOf()
+        {
+            int functionReturnValue = 0;
+            functionReturnValue = 24;
+            return functionReturnValue;
+        }
+
+        public int Length
+        {
+            get
+            {
+                int functionReturnValue = 0;
+                functionReturnValue = length;
+                return functionReturnValue;
+            }
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Buoy1(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x01) == 0x01);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Buoy2(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x02) == 0x02);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Single_1(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x04) == 0x04);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Single_2(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x08) == 0x08);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Daily_1(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x10) == 0x10);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Daily_2(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x20) == 0x20);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Multi_1(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x40) == 0x40);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool Multi_2(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x80) == 0x80);
+            return functionReturnValue;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool ER(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x100) == 0x100);
+            return functionReturnValue;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool MinRun(int Location)
+        {
+            bool functionReturnValue = false;
+            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x200) == 0x200);
+            return functionReturnValue;
+        }
+        public unsafe void FillBlockFromArray(byte[] ByteArray, int offset)
+        {
+            if (ByteArray.Length - offset != 24)
+            {
+                throw new Exception("Length must be " + (24));
+            }
+            IntPtr ptr = new IntPtr((void*)LogItems);
+            Marshal.Copy(ByteArray, offset, ptr, 24);
+        }
+
+        #region " IDisposable Support "
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                DisposeManagedResources();
+            }
+            else
+            {
+                DisposeUnManagedResources();
+            }
+        }
+        private unsafe void DisposeManagedResources()
+        {
+            DisposeUnManagedResources();
+        }
+        private unsafe void DisposeUnManagedResources()
+        {
+            Marshal.FreeHGlobal(new IntPtr((void*)LogItems));
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using static ZALNENO.Module1;
+using static ZALNENO.UTLS;
+
+namespace ZALNENO
+{
+	/// <summary>
+	/// Holds 220 bytes of controller settings. Bytes 0 to 215 are covered by the checksum stored as
+	/// a 16-bit word at offset 216; bytes 218 and 219 are not covered.
+	/// </summary>
+	public class PicSettings : IDisposable
+	{
+		private unsafe LocalSettings* LS;
+
+		public unsafe PicSettings(byte[] ByteArray, int offset)
+			: base()
+		{
+			LocalSettings* lPtr;
+			lPtr = (LocalSettings*)@new(220);
+			LS = lPtr;
+			FillFromArray(ByteArray, offset);
+		}
+
+		public unsafe PicSettings()
+			: base()
+		{
+			LocalSettings* lPtr;
+			lPtr = (LocalSettings*)@new(220);
+			LS = lPtr;
+		}
+
+		private void Class_Terminate()
+		{
+			Class_Terminate_cpp();
+		}
+
+		private unsafe void Class_Terminate_cpp()
+		{
+			delete(LS);
+		}
+
+		public static int SizeOf()
+		{
+			int result = 0;
+			int NewSize;
+			NewSize = 220;
+			result = NewSize;
+			return result;
+		}
+
+		/// <summary>
+		/// The array length must equal offset + 220, so the settings must be the last 220 bytes of
+		/// the array.
+		/// </summary>
+		public unsafe void FillFromArray(byte[] ByteArray, int offset)
+		{
+			if (ByteArray.Length != (offset + 220))
+			{
+				throw new Exception("Length must be " + 220);
+			}
+			else
+			{
+				IntPtr RecvPtr = new IntPtr(LS);
+				System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, RecvPtr, 220);
+			}
+		}
+
+		public unsafe byte[] ArrayFromStruct()
+		{
+			byte[] result = null;
+			result = new byte[220];
+			IntPtr SendPtr = new IntPtr(LS);
+			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 220);
+			return result;
+		}
+
+		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public unsafe bool CrcValid()
+		{
+			bool result = false;
+			if (ComputeChecksum((sbyte*)(LS), 216) == *((ushort*)((IntPtr)LS + 216)))
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Call this after any change and before ArrayFromStruct, or CrcValid fails on the
+		/// controller's copy.
+		/// </summary>
+		public unsafe void SetCRC()
+		{
+			*((ushort*)((IntPtr)LS + 216)) = ComputeChecksum((sbyte*)(LS), 216);
+		}
+
+		protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool Disposing)
+		{
+			if (Disposing)
+			{
+				Class_Terminate();
+			}
+			else
+			{
+				// Included in case of Finalize
+				Class_Terminate_cpp();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

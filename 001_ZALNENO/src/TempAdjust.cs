@@ -1,0 +1,154 @@
+using System;
+using static ZALNENO.Module1;						//IFC - Temperature Adjust
+
+namespace ZALNENO
+{
+	/// <summary>
+	/// Holds 8 bytes of temperature calibration: two Temp words at offsets 0 and 2, and two
+	/// RealTemp words at 4 and 6.
+	/// </summary>
+	public class TempAdjust : IDisposable
+	{
+		public unsafe TempAdjustment* TA;       // MAX sensors
+		public _Item[] Temp;
+		public _Item[] RealTemp;
+		public object ThreadLock;
+
+		public unsafe TempAdjust(byte[] ByteArray, int offset)
+			: base()
+		{
+			TempAdjustment* TaPtr;
+			TaPtr = (TempAdjustment*)@new(8);
+			TA = TaPtr;
+			int i;
+
+			Temp = new _Item[2];
+			RealTemp = new _Item[2];
+			i = 0;
+			while (i < 2)
+			{
+				Temp[i] = new _Item((ushort*)(((IntPtr)TA) + (i * 2)));
+				RealTemp[i] = new _Item((ushort*)(((IntPtr)TA) + (4 + (i * 2))));
+				i += 1;
+			}
+			ThreadLock = new object();
+			FillFromArray(ByteArray, offset);
+		}
+
+		public unsafe TempAdjust()
+			: base()
+		{
+			TempAdjustment* TaPtr;
+			TaPtr = (TempAdjustment*)@new(8);
+			TA = TaPtr;
+			int i;
+
+			Temp = new _Item[2];
+			RealTemp = new _Item[2];
+			i = 0;
+			while (i < 2)
+			{
+				Temp[i] = new _Item((ushort*)(((IntPtr)TA) + (i * 2)));
+				i += 1;
+			}
+			ThreadLock = new object();
+		}
+
+		private void Class_Terminate()
+		{
+			Class_Terminate_cpp();
+		}
+
+		private unsafe void Class_Terminate_cpp()
+		{
+			delete(TA);
+		}
+
+		public static int SizeOf()
+		{
+			int result = 0;
+			int NewSize;
+			NewSize = 8;
+			result = NewSize;
+			return result;
+		}
+
+		/// <summary>
+		/// The array length must equal offset + 8, so the 8 bytes must be the last bytes of the
+		/// array.
+		/// </summary>
+		public unsafe void FillFromArray(byte[] ByteArray, int offset)
+		{
+			if (ByteArray.Length != (offset + 8))
+			{
+				throw new Exception("Length must be " + 8);
+			}
+			else
+			{
+				IntPtr RecvPtr = new IntPtr(TA);
+				System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, RecvPtr, 8);
+			}
+		}
+
+		public unsafe byte[] ArrayFromStruct()
+		{
+			byte[] result = null;
+			result = new byte[8];
+			IntPtr SendPtr = new IntPtr(TA);
+			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 8);
+			return result;
+		}
+
+		protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool Disposing)
+		{
+			if (Disposing)
+			{
+				Class_Terminate();
+			}
+			else
+			{
+				// Included in case of Finalize
+				Class_Terminate_cpp();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		/// <summary>
+		/// A view over one 16-bit word inside the TA block. It is valid only while the owning
+		/// TempAdjust is not disposed.
+		/// </summary>
+		public class _Item
+		{
+			private unsafe ushort* MyPtr;
+
+			public unsafe _Item(ushort* ptr)
+				: base()
+			{
+				MyPtr = ptr;
+			}
+
+			public _Item()
+				: base()
+			{
+			}
+			public unsafe ushort Value
+			{
+				get
+				{
+					ushort result = 0;
+					result = *((ushort*)MyPtr);
+					return result;
+				}
+				set
+				{
+					*((ushort*)MyPtr) = value;
+				}
+			}
+		}
+	}
+}
