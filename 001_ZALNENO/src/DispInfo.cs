@@ -19,7 +19,7 @@ namespace ZALNENO
 
             // The block holds TotalPonds consecutive _DispInfo records. Its contents are not
             // assumed zero; the loop below clears each record.
-            MyDispInfo = (_DispInfo*)Framework.Module1.@new((uint)(TotalPonds*sizeof(_DispInfo)));
+            MyDispInfo = (_DispInfo*)Module1.@new((uint)(TotalPonds*sizeof(_DispInfo)));
             Pond = new _Access[TotalPonds];
             BitInfo = new _Descriptor(ABits);
 
@@ -41,7 +41,7 @@ namespace ZALNENO
         
         private unsafe void _DeleteAll()
         {
-            Framework.Module1.delete(MyDispInfo);
+            Module1.delete(MyDispInfo);
         }
 
         public int SizeOf()

@@ -73,6 +73,14 @@ namespace ZALNENO
             return Aerator;
         }
 
+        /// <summary>
+        /// The twelve aerator running bits are bits 0-11 of AerOxygen, below its oxygen reading.
+        /// </summary>
+        private static UInt32 LogAeratorRead(_Log Item, Int32 A)
+        {
+            return (Item.AerOxygen >> A) & 1;
+        }
+
         public unsafe Int32 Temp(Int32 Location, Int32 Buoy)
         {
             Int32 Temp;

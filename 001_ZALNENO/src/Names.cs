@@ -67,3 +67,41 @@ namespace ZALNENO
         Both
     }
 }
+namespace ZALNENO
+{
+    /// <summary>
+    /// The problem group a descriptor bit belongs to; each value is its ProblemType counterpart.
+    /// </summary>
+    public class PGroup
+    {
+        public enum ProblemType
+        {
+            LowDo = ZALNENO.ProblemType.LowDo,
+            PowerOff = ZALNENO.ProblemType.LinePower,
+            General = ZALNENO.ProblemType.System,
+            Battery = ZALNENO.ProblemType.LowBattery,
+            Clock = ZALNENO.ProblemType.Resets,
+            ProbeRange = ZALNENO.ProblemType.ProbeRange,
+            IntLowDo = ZALNENO.ProblemType.IntLowDo,
+            RapidDo = ZALNENO.ProblemType.RapidTrend,
+            Prior24 = ZALNENO.ProblemType.Prior24,
+            RunningNoCmd = ZALNENO.ProblemType.RunNoCmd,
+            Service = ZALNENO.ProblemType.BuoyService,
+            CableError = ZALNENO.ProblemType.SensorError,
+            AeratorAlert = ZALNENO.ProblemType.HighAmps,
+            ComError = ZALNENO.ProblemType.NoPolls,
+            ConfigInfo = ZALNENO.ProblemType.MaintTimeout,
+            OutTest = ZALNENO.ProblemType.OutTest,
+            AlertUnk = ZALNENO.ProblemType.none
+        }
+    }
+    /// <summary>
+    /// The system a descriptor bit is used by; values match SystemTypeM.
+    /// </summary>
+    public enum SystemType
+    {
+        NoneNorvizo = SystemTypeM.Quaroza,
+        Norvizo = SystemTypeM.Norvizo,
+        Seine = SystemTypeM.Both
+    }
+}

@@ -182,7 +182,7 @@ namespace ZALNENO
         {
             if (ByteArray.Length != offset + 64)
             {
-                new Exception("Length must be " + (64));
+                throw new Exception("Length must be " + (64));
             }
             else
             {

@@ -49,6 +49,7 @@ namespace ZALNENO
 			while (i < 2)
 			{
 				Temp[i] = new _Item((ushort*)(((IntPtr)TA) + (i * 2)));
+				RealTemp[i] = new _Item((ushort*)(((IntPtr)TA) + (4 + (i * 2))));
 				i += 1;
 			}
 			ThreadLock = new object();

@@ -36,6 +36,73 @@ namespace ZALNENO
             *(int*)Value = (*(int*)Value & 0x03FFFFFF) | (((Year-2000) & 0x3F) << (26));
         }
         /// <summary>
+        /// Unpacks a time word. A word that holds no valid date, such as an unwritten slot, gives
+        /// DateTime.MinValue.
+        /// </summary>
+        public static DateTime TimeConversion(DATETIME Value)
+        {
+            uint W = Value.Word;
+            int Year = 2000 + (int)(W >> 26 & 0x3F);
+            int Month = (int)(W >> 22 & 0x0F);
+            int Day = (int)(W >> 17 & 0x1F);
+            int Hour = (int)(W >> 12 & 0x1F);
+            int Min = (int)(W >> 6 & 0x3F);
+            int Sec = (int)(W & 0x3F);
+            if (Month < 1 || Month > 12 || Day < 1 || Day > DateTime.DaysInMonth(Year, Month) ||
+                Hour > 23 || Min > 59 || Sec > 59)
+                return DateTime.MinValue;
+            return new DateTime(Year, Month, Day, Hour, Min, Sec);
+        }
+        /// <summary>
+        /// CRC-16/CCITT (polynomial 0x1021, seed 0xFFFF) over Length bytes.
+        /// </summary>
+        public unsafe static ushort ComputeChecksum(sbyte* Data, uint Length)
+        {
+            return ComputeChecksum(Data, Length, 0xFFFF);
+        }
+        /// <summary>
+        /// The same CRC continued from Seed, so a stream can be fed a byte at a time.
+        /// </summary>
+        public unsafe static ushort ComputeChecksum(sbyte* Data, uint Length, ushort Seed)
+        {
+            uint Crc = Seed;
+            for (uint i = 0; i < Length; i++)
+            {
+                Crc ^= (uint)(byte)Data[i] << 8;
+                for (int b = 0; b < 8; b++)
+                    Crc = (Crc & 0x8000) != 0 ? (Crc << 1) ^ 0x1021 : Crc << 1;
+            }
+            return (ushort)Crc;
+        }
+        /// <summary>
+        /// Three-character radio ID, base 40 over the same alphabet as the radio addresses: "A1B"
+        /// is 10*1600 + 1*40 + 11 = 16051. Text that is not three such characters gives 0.
+        /// </summary>
+        public static int ConvTo3(string ID)
+        {
+            int Value = 0;
+            if (ID == null || ID.Length != 3)
+                return 0;
+            foreach (char c in ID.ToUpperInvariant())
+            {
+                int Place = IDChars.IndexOf(c);
+                if (Place < 0)
+                    return 0;
+                Value = Value * 40 + Place;
+            }
+            return Value;
+        }
+        /// <summary>
+        /// Inverse of ConvTo3. Values outside 0..63999 give "???".
+        /// </summary>
+        public static string ConvFrom3(int ID)
+        {
+            if (ID < 0 || ID >= 40 * 1600)
+                return "???";
+            return "" + IDChars[ID / 1600] + IDChars[ID % 1600 / 40] + IDChars[ID % 40];
+        }
+        private const string IDChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^";
+        /// <summary>
         /// Reads at most 15 characters. It stops at a zero byte or at any byte outside 1..122.
         /// </summary>
         public unsafe static string ConvertString(sbyte* From)
