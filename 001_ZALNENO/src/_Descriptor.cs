@@ -129,7 +129,7 @@ namespace ZALNENO
                 Enabled: true,
                 Alarm: ItemType.Alarm
             );
-            // Cumulative sum of the lengths above is 49, so this single bit is bit 49.
+            // Cumulative sum of the lengths above is 48, so this single bit is bit 48.
             MyStruct(
                 Name: Names.Power_is_off,
                 Problem: PGroup.ProblemType.PowerOff,
