@@ -6,5 +6,5 @@ source ./setup.sh
 dotnet build PondAeration.slnx -nologo -v q
 RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 for t in */tests/bin/Debug/net48/*.Tests.dll; do
-    xvfb-run -a -s "-screen 0 1024x768x24" mono "$RUNNER" "$t"
+    env $PING_ENV xvfb-run -a -s "-screen 0 1024x768x24" mono "$RUNNER" "$t"
 done

@@ -52,7 +52,7 @@ namespace ZALNENO
         /// NewWrite and NewRead take their character codes, so frame byte 3 is 0x77 or 0x72. The
         /// other values are small numbers.
         /// </summary>
-        public enum Top { NewWrite='w',NewRead='r',NoReply=2,Error=1,Completed=0}
+        public enum Top { NewWrite='w',NewRead='r',NoReply=2,Error=1,Completed=0,_DIAG_='d'}
         public enum cmd { None=0,
         R93Status=1,R93Block=2,
         R93Relay=3,
@@ -82,6 +82,7 @@ namespace ZALNENO
         Alert=113,
         AeratorLog = 128,
         SystemSettings = 129,
+        _Antenna_tx_rx_ = 130,
         };
 
         /// <summary>

@@ -9,7 +9,7 @@ using ZALNENO;
 using System.Text;
 using System.Threading;
 using System.Drawing;
-using Packet;
+using static Ping_Utility.Packet;
 
 namespace Ping_Utility
 {
@@ -76,8 +76,8 @@ namespace Ping_Utility
                 PingConfig = new Config();
             }
             mn.NewGspPosition += new MinimalNmeaPositionNotifier.NewGspPositionEventHandler(mn_NewGspPosition);
+            mn.Init(parser);
             if (OpenGps()) {
-                mn.Init(parser);
                 parser.Source = GpsUart.BaseStream;
             }
             parser.Start();
@@ -288,7 +288,8 @@ namespace Ping_Utility
                 GpsUart.DataBits = 8;
                 GpsUart.Parity = Parity.None;
                 GpsUart.StopBits = StopBits.One;
-                GpsUart.ParityReplace = 0xFF;
+                // Mono's SerialPort does not implement ParityReplace; with no parity it has no use.
+                if (Type.GetType("Mono.Runtime") == null) GpsUart.ParityReplace = 0xFF;
                 GpsUart.Encoding = Encoding.Default;
                 // 4800 baud is the NMEA 0183 standard rate for GPS receivers.
                 GpsUart.BaudRate = 4800;
@@ -316,7 +317,8 @@ namespace Ping_Utility
                 XtendUart.DataBits = 8;
                 XtendUart.Parity = Parity.None;
                 XtendUart.StopBits = StopBits.One;
-                XtendUart.ParityReplace = 0xFF;
+                // Mono's SerialPort does not implement ParityReplace; with no parity it has no use.
+                if (Type.GetType("Mono.Runtime") == null) XtendUart.ParityReplace = 0xFF;
                 XtendUart.Encoding = Encoding.Default;
                 // The modem side runs at 115200 baud, matching the setting shown on the port
                 // group.
@@ -327,6 +329,10 @@ namespace Ping_Utility
                 Thread.Sleep(300);
                 Application.DoEvents();
                 XtendUart.Open();
+                // Mono never raises DataReceived, so there a background loop hands on what arrives.
+                if (Type.GetType("Mono.Runtime") != null) {
+                    new Thread(PollXtend) { IsBackground = true }.Start(XtendUart);
+                }
                 return true;
             } catch {
                 MessageBox.Show("Unable to open xtend communication port");
@@ -341,6 +347,21 @@ namespace Ping_Utility
                 MessageBox.Show("Unable to open xtend communication port");
                 return;
             }        
+        }
+        private void PollXtend(object port)
+        {
+            SerialPort uart = (SerialPort)port;
+            try {
+                while (uart.IsOpen) {
+                    if (uart.BytesToRead > 0) {
+                        XtendUart_DataReceived(uart, null);
+                    } else {
+                        Thread.Sleep(5);
+                    }
+                }
+            } catch (Exception) {
+                // The port was closed while it was being read.
+            }
         }
         private void XtendUart_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
@@ -558,7 +579,7 @@ namespace Ping_Utility
                     ZALNENO.CMD send2610 = new ZALNENO.CMD(digiID, ZALNENO.CMD.Top._DIAG_, ZALNENO.CMD.cmd._Antenna_tx_rx_);
 
                     vari = send2610.CmdStr();
-                    SendPacket(new API_TX((UInt16)digiID, 0xFF00, vari));
+                    SendPacket(new API_TX(digiID, 0xFF00, vari));
                 } else { //Norvizo ping
                     Norvizo_TX norvizo;
                     if (SuperEx.Checked) {
@@ -784,7 +805,7 @@ namespace Ping_Utility
                             // The command is built from the Ping box's digiID, while the packet
                             // goes to the slot's own address.
                             ZALNENO.CMD send2610 = new ZALNENO.CMD(digiID, ZALNENO.CMD.Top._DIAG_, ZALNENO.CMD.cmd._Antenna_tx_rx_);
-                            SendPacket(new API_TX((ushort)Track[next].Address, 0xFF00, send2610.CmdStr()));
+                            SendPacket(new API_TX(Track[next].Address, 0xFF00, send2610.CmdStr()));
                             break;
                         case TestInfo.OutType.Norvizo:
                             while (NorvizoMessageCount > 0) {
