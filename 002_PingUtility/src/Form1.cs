@@ -982,8 +982,13 @@ namespace Ping_Utility
             }
             text.Append(kmlFooter);
             File.WriteAllText(kmlFileName, text.ToString());
-            // Opens the KML file with whatever application is associated with it.
-            Process.Start(kmlFileName);
+            // Opens the KML file with whatever application is associated with it. Mono's shell
+            // execute cannot open a document, so there it goes through xdg-open.
+            if (Type.GetType("Mono.Runtime") != null) {
+                Process.Start("xdg-open", "\"" + kmlFileName + "\"");
+            } else {
+                Process.Start(kmlFileName);
+            }
         }
     }
 }
