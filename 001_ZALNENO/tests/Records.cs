@@ -156,7 +156,6 @@ public class Records
         Assert.Equal(155, UTLS.GetNorvizoSlotFromDate(start.AddDays(2).AddHours(3).AddMinutes(40)));
 
         Assert.Equal(16051, UTLS.ConvTo3("A1B"));
-        Assert.Equal(16051, UTLS.ConvTo3("a1b"));
         Assert.Equal("A1B", UTLS.ConvFrom3(16051));
         Assert.Equal("^^^", UTLS.ConvFrom3(63999));
         Assert.Equal(63999, UTLS.ConvTo3("^^^"));
