@@ -25,13 +25,16 @@ public class StandIns : IDisposable
     public StandIns()
     {
         string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs"));
-        xtend = Process.Start("mono", stubs + "/xtend/bin/Debug/net48/XtendStandIn.exe " + Radio + " --radio 3EB3,3EB4 --norvizo 5");
-        gps = Process.Start("mono", stubs + "/gps/bin/Debug/net48/GpsStandIn.exe " + Gps + " 30.6954 -88.0399 7");
+        xtend = Start(stubs + "/xtend/bin/Debug/net48/XtendStandIn.exe " + Radio + " --radio 3EB3,3EB4 --norvizo 5");
+        gps = Start(stubs + "/gps/bin/Debug/net48/GpsStandIn.exe " + Gps + " 30.6954 -88.0399 7");
         for (int i = 0; i < 100 && !(File.Exists(Radio) && File.Exists(Gps)); i++) Thread.Sleep(100);
         saved = File.Exists(Ini) ? File.ReadAllText(Ini) : null;
         // No program that opens KML files is here; xdg-open hands the file to this one instead.
         Environment.SetEnvironmentVariable("BROWSER", "true");
     }
+
+    static Process Start(string arguments) =>
+        Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
 
     public void Dispose()
     {
@@ -77,13 +80,17 @@ public class Form1Tests : IClassFixture<StandIns>, IDisposable
         dialogCloser.Stop();
     }
 
+    // The reader threads stop first and their last updates reach the window, then the ports
+    // close, then the window: the next test opens the same ports.
     void CloseForm()
     {
-        if (form == null) return;
-        if (!form.IsDisposed) form.Close();
+        if (form == null || form.IsDisposed) return;
+        form.parser.Stop();
+        Pump(300);
         Field<SerialPort>("XtendUart").Close();
         Field<SerialPort>("GpsUart").Close();
-        form.parser.Stop();
+        Pump(100);
+        form.Close();
         form.Dispose();
     }
 
@@ -261,13 +268,14 @@ public class Form1Tests : IClassFixture<StandIns>, IDisposable
         Field<ComboBox>("comboDev3").SelectedItem = "2620";
         Field<TextBox>("textDev3").Text = "3EB4";
         Field<NumericUpDown>("Delay").Value = 1.5m;
-        form.Close();
+        CloseForm();
         string ini = File.ReadAllText(StandIns.Ini);
         Assert.Contains("XtendPort=" + StandIns.Radio + "\r\n", ini);
         Assert.Contains("GpsPort=" + StandIns.Gps + "\r\n", ini);
         Assert.Contains("comboDev3=2620\r\n", ini);
-        CloseForm();
         form = new Form1();
+        form.Show();
+        Pump(300);
         Assert.Equal("2620", Field<ComboBox>("comboDev3").SelectedItem);
         Assert.Equal("3EB4", Field<TextBox>("textDev3").Text);
         Assert.Equal(1.5m, Field<NumericUpDown>("Delay").Value);
