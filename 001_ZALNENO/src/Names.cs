@@ -66,9 +66,6 @@ namespace ZALNENO
         Norvizo,
         Both
     }
-}
-namespace ZALNENO
-{
     /// <summary>
     /// The problem group a descriptor bit belongs to; each value is its ProblemType counterpart.
     /// </summary>

@@ -24,6 +24,7 @@ namespace Ping_Utility
             }
         }
 
+        static readonly bool OnMono = Type.GetType("Mono.Runtime") != null;
         public static readonly string ConfigFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"PingUtility\\");
 
         Config PingConfig;
@@ -289,7 +290,8 @@ namespace Ping_Utility
                 GpsUart.Parity = Parity.None;
                 GpsUart.StopBits = StopBits.One;
                 // Mono's SerialPort does not implement ParityReplace; with no parity it has no use.
-                if (Type.GetType("Mono.Runtime") == null) GpsUart.ParityReplace = 0xFF;
+                if (!OnMono)
+                GpsUart.ParityReplace = 0xFF;
                 GpsUart.Encoding = Encoding.Default;
                 // 4800 baud is the NMEA 0183 standard rate for GPS receivers.
                 GpsUart.BaudRate = 4800;
@@ -318,7 +320,8 @@ namespace Ping_Utility
                 XtendUart.Parity = Parity.None;
                 XtendUart.StopBits = StopBits.One;
                 // Mono's SerialPort does not implement ParityReplace; with no parity it has no use.
-                if (Type.GetType("Mono.Runtime") == null) XtendUart.ParityReplace = 0xFF;
+                if (!OnMono)
+                XtendUart.ParityReplace = 0xFF;
                 XtendUart.Encoding = Encoding.Default;
                 // The modem side runs at 115200 baud, matching the setting shown on the port
                 // group.
@@ -330,7 +333,7 @@ namespace Ping_Utility
                 Application.DoEvents();
                 XtendUart.Open();
                 // Mono never raises DataReceived, so there a background loop hands on what arrives.
-                if (Type.GetType("Mono.Runtime") != null) {
+                if (OnMono) {
                     new Thread(PollXtend) { IsBackground = true }.Start(XtendUart);
                 }
                 return true;
@@ -982,9 +985,9 @@ namespace Ping_Utility
             }
             text.Append(kmlFooter);
             File.WriteAllText(kmlFileName, text.ToString());
-            // Opens the KML file with whatever application is associated with it. Mono's shell
-            // execute cannot open a document, so there it goes through xdg-open.
-            if (Type.GetType("Mono.Runtime") != null) {
+            // Opens the KML file with whatever application is associated with it.
+            // Mono's shell execute cannot open a document, so there it goes through xdg-open.
+            if (OnMono) {
                 Process.Start("xdg-open", "\"" + kmlFileName + "\"");
             } else {
                 Process.Start(kmlFileName);
