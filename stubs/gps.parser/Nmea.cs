@@ -38,10 +38,14 @@ namespace gps.parser
         {
             StringBuilder line = new StringBuilder();
             byte[] buffer = new byte[256];
+            // A read on a silent or closed port would otherwise never return and hold the
+            // program open after its window closes; a timeout brings the loop round to its check.
+            if (source.CanTimeout) source.ReadTimeout = 500;
             while (running == token)
             {
                 int count;
                 try { count = source.Read(buffer, 0, buffer.Length); }
+                catch (TimeoutException) { continue; }
                 catch (Exception) { return; }
                 if (count <= 0) return;
                 for (int i = 0; i < count && running == token; i++)
