@@ -4,7 +4,6 @@ set -e
 cd "$(dirname "$0")"
 source ./setup.sh
 dotnet build PondAeration.slnx -nologo -v q
-trap 'pkill -f "StandIn.exe" || true' EXIT
 RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 for t in */tests/bin/Debug/net48/*.Tests.dll; do
     # A hung window test fails the run instead of holding it.

@@ -24,6 +24,9 @@ public class StandIns : IDisposable
 
     public StandIns()
     {
+        // Links left by an earlier run may point at ptys that other programs hold now.
+        File.Delete(Radio);
+        File.Delete(Gps);
         string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs"));
         xtend = Start(stubs + "/xtend/bin/Debug/net48/XtendStandIn.exe " + Radio + " --radio 3EB3,3EB4 --norvizo 5");
         gps = Start(stubs + "/gps/bin/Debug/net48/GpsStandIn.exe " + Gps + " 30.6954 -88.0399 7");
