@@ -8,7 +8,7 @@ class Program
     static void Main()
     {
         byte[] status = new byte[64];
-        status[8] = 0x08;                               // alarm: aerator 3 low
+        status[8] = 0x08;                               // alarm bit 3: aerator 4 low amps
         BitConverter.GetBytes((ushort)65).CopyTo(status, 16);
         BitConverter.GetBytes((ushort)0x0005).CopyTo(status, 24);
         BitConverter.GetBytes((ushort)1234).CopyTo(status, 54);

@@ -290,8 +290,9 @@ namespace Ping_Utility
                 GpsUart.Parity = Parity.None;
                 GpsUart.StopBits = StopBits.One;
                 // Mono's SerialPort does not implement ParityReplace; with no parity it has no use.
-                if (!OnMono)
-                GpsUart.ParityReplace = 0xFF;
+                if (!OnMono) {
+                    GpsUart.ParityReplace = 0xFF;
+                }
                 GpsUart.Encoding = Encoding.Default;
                 // 4800 baud is the NMEA 0183 standard rate for GPS receivers.
                 GpsUart.BaudRate = 4800;
@@ -320,8 +321,9 @@ namespace Ping_Utility
                 XtendUart.Parity = Parity.None;
                 XtendUart.StopBits = StopBits.One;
                 // Mono's SerialPort does not implement ParityReplace; with no parity it has no use.
-                if (!OnMono)
-                XtendUart.ParityReplace = 0xFF;
+                if (!OnMono) {
+                    XtendUart.ParityReplace = 0xFF;
+                }
                 XtendUart.Encoding = Encoding.Default;
                 // The modem side runs at 115200 baud, matching the setting shown on the port
                 // group.
