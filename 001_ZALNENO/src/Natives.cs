@@ -108,10 +108,8 @@ namespace ZALNENO
 	}
 
 	[StructLayout(LayoutKind.Explicit, Size = 8)]
-	public unsafe struct _Alarms
+	public struct _Alarms
 	{
-		[FieldOffset(0)]
-		public fixed UInt32 bits[2];
 	}
 
 	/// <summary>
@@ -156,10 +154,8 @@ namespace ZALNENO
 	/// Firmware image: 20-byte header, then 112 pages of 4176 bytes.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 467732)]
-	public unsafe struct _File
+	public struct _File
 	{
-		[FieldOffset(0)]
-		public fixed byte Header[20];
 	}
 
 	/// <summary>
@@ -167,22 +163,8 @@ namespace ZALNENO
 	/// 28, C at 32, oxygen at 36, temperature at 40 and the unit flag at 44.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 48)]
-	public unsafe struct COMP_AMP_LOG
+	public struct COMP_AMP_LOG
 	{
-		[FieldOffset(0)]
-		public DATETIME TimeDate;
-		[FieldOffset(4)]
-		public fixed UInt16 Aerator[12];
-		[FieldOffset(28)]
-		public fixed UInt16 BT[2];
-		[FieldOffset(32)]
-		public fixed UInt16 BC[2];
-		[FieldOffset(36)]
-		public fixed UInt16 DO[2];
-		[FieldOffset(40)]
-		public fixed UInt16 WT[2];
-		[FieldOffset(44)]
-		public byte Celsius;
 	}
 
 	/// <summary>
@@ -191,18 +173,14 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 2)]
 	public struct _CompMotor
 	{
-		[FieldOffset(0)]
-		public UInt16 Word;
 	}
 
 	/// <summary>
 	/// One oxygen buoy record: eight 16-bit fields.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 16)]
-	public unsafe struct DOStruct
+	public struct DOStruct
 	{
-		[FieldOffset(0)]
-		public fixed UInt16 Words[8];
 	}
 
 	/// <summary>
@@ -210,56 +188,40 @@ namespace ZALNENO
 	/// amps from 36, test blow at 60, cal blow at 64.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 68)]
-	public unsafe struct VDATA
+	public struct VDATA
 	{
-		[FieldOffset(0)]
-		public fixed UInt16 Words[34];
 	}
 
 	/// <summary>
 	/// Temp words at 0 and 2, RealTemp words at 4 and 6.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 8)]
-	public unsafe struct TempAdjustment
+	public struct TempAdjustment
 	{
-		[FieldOffset(0)]
-		public fixed UInt16 Temp[2];
-		[FieldOffset(4)]
-		public fixed UInt16 RealTemp[2];
 	}
 
 	/// <summary>
 	/// Alarm limits, 34 bytes; checksum at 32.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 34)]
-	public unsafe struct LimitSettings
+	public struct LimitSettings
 	{
-		[FieldOffset(0)]
-		public fixed byte Bytes[32];
-		[FieldOffset(32)]
-		public UInt16 CRC;
 	}
 
 	/// <summary>
 	/// Controller settings, 220 bytes; checksum at 216.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 220)]
-	public unsafe struct LocalSettings
+	public struct LocalSettings
 	{
-		[FieldOffset(0)]
-		public fixed byte Bytes[216];
-		[FieldOffset(216)]
-		public UInt16 CRC;
 	}
 
 	/// <summary>
 	/// One pond record, 424 bytes.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 424)]
-	public unsafe struct _PondConfig
+	public struct _PondConfig
 	{
-		[FieldOffset(0)]
-		public fixed byte Bytes[424];
 	}
 
 	/// <summary>
@@ -268,15 +230,11 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 4)]
 	public struct _BitPtr
 	{
-		[FieldOffset(0)]
-		public Int32 Bits;
 	}
 
 	[StructLayout(LayoutKind.Explicit, Size = 2)]
 	public struct SETPOINT
 	{
-		[FieldOffset(0)]
-		public UInt16 Word;
 	}
 
 	/// <summary>
@@ -285,8 +243,6 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 2)]
 	public struct TP
 	{
-		[FieldOffset(0)]
-		public UInt16 Word;
 	}
 
 	/// <summary>
@@ -295,20 +251,14 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 1)]
 	public struct DAMPEN
 	{
-		[FieldOffset(0)]
-		public byte Byte;
 	}
 
 	/// <summary>
 	/// One aerator: four set points, then its options word.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 12)]
-	public unsafe struct PERIOD
+	public struct PERIOD
 	{
-		[FieldOffset(0)]
-		public fixed UInt16 SetPoint[4];
-		[FieldOffset(8)]
-		public UInt32 Options;
 	}
 
 	/// <summary>
@@ -316,18 +266,8 @@ namespace ZALNENO
 	/// dampen bytes from 168 and the checksum at 172.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 176)]
-	public unsafe struct SETPOINTSETTINGS
+	public struct SETPOINTSETTINGS
 	{
-		[FieldOffset(4)]
-		public fixed UInt16 Period[4];
-		[FieldOffset(12)]
-		public fixed byte Aerator[144];
-		[FieldOffset(162)]
-		public fixed UInt16 Tractor[3];
-		[FieldOffset(168)]
-		public fixed byte Dampen[4];
-		[FieldOffset(172)]
-		public UInt16 CRC;
 	}
 
 	/// <summary>
@@ -336,8 +276,6 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 4)]
 	public struct AMPLIMIT
 	{
-		[FieldOffset(0)]
-		public UInt32 Word;
 	}
 
 	/// <summary>
@@ -346,10 +284,6 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 2)]
 	public struct LIMIT
 	{
-		[FieldOffset(0)]
-		public byte SetPoint;
-		[FieldOffset(1)]
-		public byte Reset;
 	}
 
 	/// <summary>
@@ -357,16 +291,8 @@ namespace ZALNENO
 	/// to 89, checksum over the first 92 bytes at 92.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 94)]
-	public unsafe struct MAINSETTINGS
+	public struct MAINSETTINGS
 	{
-		[FieldOffset(8)]
-		public fixed UInt32 AeratorAmpLimit[12];
-		[FieldOffset(56)]
-		public fixed UInt32 TestAmpLimits[2];
-		[FieldOffset(64)]
-		public fixed UInt32 CalAmpLimits[2];
-		[FieldOffset(72)]
-		public fixed UInt16 Limits[9];
 		[FieldOffset(92)]
 		public UInt16 CRC;
 	}
@@ -429,32 +355,22 @@ namespace ZALNENO
 	[StructLayout(LayoutKind.Explicit, Size = 4)]
 	public struct TimerPeriod
 	{
-		[FieldOffset(0)]
-		public Int16 StartMinute;
-		[FieldOffset(2)]
-		public Int16 EndMinute;
 	}
 
 	/// <summary>
 	/// Three periods. Eight of these end by byte 96 of TIMERS.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 12)]
-	public unsafe struct OOP_TIMER
+	public struct OOP_TIMER
 	{
-		[FieldOffset(0)]
-		public fixed byte Time[12];
 	}
 
 	/// <summary>
 	/// Eight timers, aerator flag bytes at 96 to 107, checksum over the first 108 bytes at 108.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 110)]
-	public unsafe struct TIMERS
+	public struct TIMERS
 	{
-		[FieldOffset(0)]
-		public fixed byte Timer[96];
-		[FieldOffset(96)]
-		public fixed byte Aerator[12];
 		[FieldOffset(108)]
 		public UInt16 CRC;
 	}
@@ -463,10 +379,8 @@ namespace ZALNENO
 	/// 192 alarm and alert bits.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 24)]
-	public unsafe struct CombinedAlarms
+	public struct CombinedAlarms
 	{
-		[FieldOffset(0)]
-		public fixed UInt32 Bits[6];
 	}
 
 	[StructLayout(LayoutKind.Explicit, Size = 9)]
