@@ -178,6 +178,9 @@ public class Form1Tests : IClassFixture<StandIns>, IDisposable
         Click("PingButton_Click");
         Assert.True(WaitFor(() => RadioLog.Contains(" A<- A1B RSSI")), RadioLog);
         Assert.Contains(" A-> A1B AER", RadioLog);
+        // The stand-in's controller answers only the antenna diagnostic command ('d', 130) with
+        // its 11-byte reply; anything else comes back as an 8-byte loopback.
+        Assert.Contains(" Length 11", RadioLog);
 
         Field<CheckBox>("NorvizoPing").Checked = true;
         Field<TextBox>("IDhex").Text = "5";

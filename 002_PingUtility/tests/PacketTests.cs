@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Xunit;
-using ZALNENO;
 using static Ping_Utility.Packet;
 
 // The radio frames PingUtility builds and decodes.
@@ -105,16 +104,5 @@ public class PacketTests
         decoder.StreamInput("R0503" + report);
         Assert.Equal(new[] { NorvizoDecoder.PacketError.Checksum, NorvizoDecoder.PacketError.Address, NorvizoDecoder.PacketError.OutOfSync }, errors.ToArray());
         Assert.Equal(2, got.Count);
-    }
-
-    [Fact]
-    public void AntennaDiagnosticCommandFrame()
-    {
-        byte[] cmd = new CMD(0x3EB3, CMD.Top._DIAG_, CMD.cmd._Antenna_tx_rx_).CmdStr();
-        Assert.Equal("AER", Encoding.ASCII.GetString(cmd, 0, 3));
-        Assert.Equal((byte)CMD.Top._DIAG_, cmd[3]);
-        Assert.Equal((byte)CMD.cmd._Antenna_tx_rx_, cmd[4]);
-        Assert.DoesNotContain((int)CMD.Top._DIAG_, Enum.GetValues(typeof(CMD.Top)).Cast<int>().Where(v => v != (int)CMD.Top._DIAG_));
-        Assert.DoesNotContain((int)CMD.cmd._Antenna_tx_rx_, Enum.GetValues(typeof(CMD.cmd)).Cast<int>().Where(v => v != (int)CMD.cmd._Antenna_tx_rx_));
     }
 }
