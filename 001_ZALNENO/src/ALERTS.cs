@@ -60,6 +60,7 @@ namespace ZALNENO
         private unsafe void dtor()
         {
             Marshal.FreeHGlobal((IntPtr)Alerts);
+            Alerts = null;
         }
 
 
@@ -704,8 +705,7 @@ namespace ZALNENO
 		#region IDisposable Members
 
 		/// <summary>
-		/// Both branches free the same block. Freeing again later, whether by a second Dispose or a
-		/// dispose after a failed allocation, reaches FreeHGlobal again.
+		/// Both branches free the same block and clear the pointer, so a second Dispose frees nothing.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{

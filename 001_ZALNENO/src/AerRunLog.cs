@@ -173,6 +173,7 @@ namespace ZALNENO
             private unsafe void dtor()
             {
                 Marshal.FreeHGlobal((IntPtr)LogItem);
+                LogItem = null;
             }
 
             public static int SizeOf()

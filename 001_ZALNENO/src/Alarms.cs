@@ -41,6 +41,7 @@ namespace ZALNENO
         private void FreeObject()
         {
             Marshal.FreeHGlobal((IntPtr)Alarms);
+            Alarms = null;
         }
 
         /// <summary>

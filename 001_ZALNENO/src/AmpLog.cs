@@ -101,6 +101,7 @@ namespace ZALNENO
         private unsafe void DisposeUnManagedResources()
         {
             Marshal.FreeHGlobal(new IntPtr((void*)LogItems));
+            LogItems = null;
         }
         public void Dispose()
         {

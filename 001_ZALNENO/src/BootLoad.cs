@@ -41,6 +41,7 @@ namespace ZALNENO
 		private unsafe void Class_Terminate_cpp()
 		{
 			Module1.delete(EncryptedFile);
+			EncryptedFile = null;
 		}
 
 		public static int Size_Of_File()

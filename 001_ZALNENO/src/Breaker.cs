@@ -182,6 +182,7 @@ namespace ZALNENO
 		private unsafe void __dispose()
 		{
 			Marshal.FreeHGlobal(new IntPtr(BR));
+			BR = null;
 		}
 
 		#endregion

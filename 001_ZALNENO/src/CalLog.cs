@@ -58,6 +58,7 @@ namespace ZALNENO
         private unsafe void dtor()
         {
             Marshal.FreeHGlobal((IntPtr)LogItems);
+            LogItems = null;
         }
 
         #endregion

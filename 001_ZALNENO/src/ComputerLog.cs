@@ -46,6 +46,7 @@ namespace ZALNENO		//Computer Amps Log
 		private unsafe void Class_Terminate_cpp()
 		{
 			delete(Ptr);
+			Ptr = null;
 		}
 
 		/// <summary>

@@ -134,6 +134,7 @@ unsafe public class DOInfo	: IDisposable
     private void ReleaseNative()
     {
         Module1.delete(DOS);
+        DOS = null;
     }
 
     /// <summary>

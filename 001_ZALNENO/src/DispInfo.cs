@@ -42,6 +42,7 @@ namespace ZALNENO
         private unsafe void _DeleteAll()
         {
             Module1.delete(MyDispInfo);
+            MyDispInfo = null;
         }
 
         public int SizeOf()

@@ -101,6 +101,7 @@ public class Limits : IDisposable
     private unsafe void FreeMemory()
     {
         Marshal.FreeHGlobal((IntPtr)LS);
+        LS = null;
     }
 
     public static int SizeOf()

@@ -52,6 +52,7 @@ namespace ZALNENO
         private unsafe void dtor()
         {
             Marshal.FreeHGlobal((IntPtr)LogItems);
+            LogItems = null;
         }
 
         public static int SizeOf()

@@ -204,7 +204,7 @@ unsafe public class MainSettings : IDisposable
     }
     #region IDisposable Members
     /// <summary>
-    /// Both paths free the same native block; calling Dispose twice frees it twice.
+    /// Both paths free the same native block and clear the pointer, so a second Dispose frees nothing.
     /// </summary>
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
@@ -224,6 +224,7 @@ unsafe public class MainSettings : IDisposable
     private void ReleaseNative()
     {
         Module1.delete(MS);
+        MS = null;
     }
 
     static public int SizeOf()

@@ -208,6 +208,7 @@ namespace ZALNENO
 		private unsafe void __dispose()
 		{
 			Marshal.FreeHGlobal(new IntPtr(MT));
+			MT = null;
 		}
 
 		#endregion

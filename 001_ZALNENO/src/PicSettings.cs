@@ -37,6 +37,7 @@ namespace ZALNENO
 		private unsafe void Class_Terminate_cpp()
 		{
 			delete(LS);
+			LS = null;
 		}
 
 		public static int SizeOf()

@@ -53,6 +53,7 @@ namespace ZALNENO
 		private unsafe void ReleaseMemory()
 		{
 			Module1.delete((void*)this.MyPondConfig);
+			this.MyPondConfig = null;
 		}
 
 		public int SizeOf()

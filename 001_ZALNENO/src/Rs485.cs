@@ -100,6 +100,7 @@ namespace ZALNENO
 		private unsafe void __dispose()
 		{
 			Marshal.FreeHGlobal(new IntPtr(kwh));
+			kwh = null;
 		}
 		
 		#endregion
@@ -407,6 +408,7 @@ namespace ZALNENO
 		private unsafe void __dispose()
 		{
 			Marshal.FreeHGlobal(new IntPtr(DT));
+			DT = null;
 		}
 
 		#endregion
@@ -606,6 +608,7 @@ namespace ZALNENO
 		private unsafe void __dispose()
 		{
 			Marshal.FreeHGlobal(new IntPtr(Status));
+			Status = null;
 		}
 
 		#endregion

@@ -61,6 +61,7 @@ public class SetPoints : IDisposable
     private unsafe void FreeMemory()
     {
         Marshal.FreeHGlobal((IntPtr)MySetPoints);
+        MySetPoints = null;
     }
 
     /// <summary>

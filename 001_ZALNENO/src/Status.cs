@@ -210,6 +210,7 @@ namespace ZALNENO
         private unsafe void DisposeUnManagedResources()
         {
             Marshal.FreeHGlobal(new IntPtr((void*)MyStatus));
+            MyStatus = null;
         }
         public void Dispose()
         {

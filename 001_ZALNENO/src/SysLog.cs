@@ -64,6 +64,7 @@ namespace ZALNENO
         private unsafe void dtor()
         {
             Marshal.FreeHGlobal((IntPtr)LogItems);
+            LogItems = null;
         }
 
         /// <summary>

@@ -63,6 +63,7 @@ namespace ZALNENO
 		private unsafe void Class_Terminate_cpp()
 		{
 			delete(TA);
+			TA = null;
 		}
 
 		public static int SizeOf()

@@ -316,6 +316,7 @@ unsafe public class Timers	: IDisposable
     private void ReleaseNative()
     {
         Module1.delete(TMR);
+        TMR = null;
     }
 
     static public int SizeOf()

@@ -104,6 +104,7 @@ unsafe public class Vdata	: IDisposable
     private void ReleaseNative()
     {
         Module1.delete(VD);
+        VD = null;
     }
     
     public void FillFromArray(byte[] ByteArray, int offset)

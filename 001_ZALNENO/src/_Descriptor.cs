@@ -41,6 +41,9 @@ namespace ZALNENO
             Module1.delete((void*)Ptr);
             Module1.delete((void*)Index);
             Module1.delete((void*)LengthIndex);
+            Ptr = null;
+            Index = null;
+            LengthIndex = null;
         }
 
         /// <summary>

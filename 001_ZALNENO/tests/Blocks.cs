@@ -59,6 +59,10 @@ public class Blocks
             Assert.True(s.Alert.AeratorMid(0));
             // A status of the wrong length is refused.
             Assert.Throws<Exception>(() => s.FillFromArray(new byte[63], 0));
+            // A second Dispose, here at the end of using, frees nothing more.
+            s.Dispose();
+            s.Alarm.Dispose(); s.Alarm.Dispose();
+            s.Alert.Dispose(); s.Alert.Dispose();
         }
 
         var e = new byte[96];
@@ -76,6 +80,7 @@ public class Blocks
             Assert.Equal(300, x.TestAmps(1));
             Assert.Equal(ExtStatus.BuoyStates.RunCal, x.BuoyState(1));
             Assert.Throws<Exception>(() => x.FillFromArray(new byte[95], 0));
+            x.Dispose();
         }
 
         var v = new byte[68];
@@ -94,6 +99,7 @@ public class Blocks
             di.FillFromArray(d);
             Assert.Equal(85, di.DO[1].DiO);
             Assert.Equal(65534, di.DO[1].WT);
+            di.Dispose();
         }
 
         using (var r = new R93Status(new byte[] { 0x30, 0x21 }, 0))
@@ -139,6 +145,7 @@ public class Blocks
             Assert.Equal(91, amps.AeratorAmps(1, 7));
             Assert.Equal(12, amps.TestAmps(1, 1));
             Assert.Equal(13, amps.CalAmps(1, 0));
+            amps.Dispose();
         }
 
         var cb = new byte[CalLog.SizeOf()];
@@ -148,6 +155,7 @@ public class Blocks
             cal.FillBlockFromArray(cb, 0);
             Assert.Equal(612, cal.CaMv(1));
             Assert.Equal(77, cal.CalcSolu(1));
+            cal.Dispose();
         }
 
         var sb = new byte[2 + SysLog.SizeOf()];
@@ -188,6 +196,7 @@ public class Blocks
             Assert.Equal(63, run.CalcLocation(2));
             Assert.Equal(99, run.Amps(2));
             Assert.False(run.Valid(2));
+            run.Dispose();
         }
 
         var qb = new byte[24];

@@ -56,6 +56,7 @@ public class Records
             Assert.Equal("North pond", ponds.Pond[0].Name);
             Assert.True(ponds.Pond[0].Enabled);
             Assert.Throws<Exception>(() => ponds.FillFromArraySingle(new byte[423], 1));
+            ponds.Dispose();
         }
     }
 
@@ -114,6 +115,8 @@ public class Records
             Assert.True(disp.get_NorvizoLow(1, 2));
             Assert.False(disp.get_NorvizoLow(1, 3));
             Assert.True(disp[1, 3]);
+            bits.Dispose(); bits.Dispose();
+            disp.Dispose();
         }
     }
 

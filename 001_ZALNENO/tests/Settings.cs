@@ -42,6 +42,7 @@ public unsafe class Settings
             Assert.Equal(9, bytes[12 + 11 * 12 + 7]);
             Assert.Equal(72, bytes[169]);
             Assert.Equal(7, bytes[166]);
+            sp.Dispose();
         }
 
         using (var lim = new Limits(new byte[34], 0))
@@ -102,6 +103,7 @@ public unsafe class Settings
             Assert.False(breaker.BuoyTestPump[0].Mid);
             breaker.Aerator[3].High = true;
             Assert.Equal(0x04, breaker.ArrayFromStruct()[3]);
+            breaker.Dispose();
         }
 
         using (var mt = new Maintenance(new byte[Maintenance.SizeOf()], 0))
