@@ -68,6 +68,7 @@ namespace ZALNENO
 			{
 				IntPtr RecvPtr = new IntPtr(EncryptedFile);
 				System.Runtime.InteropServices.Marshal.Copy(ByteArray, 0, RecvPtr, 467732);
+				IsReady = true;
 			}
 		}
 

@@ -547,7 +547,7 @@ namespace ZALNENO
 						if ((PC->PollStack & 1L << i) != 0) Count++;
 
 					if (Count == 64)
-						return 100;
+						return 0;
 					else
 						return ((64 - Count) * 100 / 64);
 				}

@@ -120,9 +120,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe void FillFromArray(byte[] ByteArray, int offset)
 		{
-			// Unlike the other records, this check ignores offset, so a nonzero offset can only
-			// pass if the array is exactly 96 bytes.
-			if (ByteArray.Length != SizeOf())
+			if (ByteArray.Length != offset + SizeOf())
 				throw new System.Exception("Length must be " + SizeOf());
 
 			IntPtr ptr = new IntPtr(kwh);

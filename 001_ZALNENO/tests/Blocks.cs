@@ -112,6 +112,10 @@ public class Blocks
         var k = new byte[96];
         k[8 * 11] = 42;
         using (var kwh = new KWH(k, 0)) Assert.Equal(k, kwh.ArrayFromStruct());
+        // The record may follow a header in the reply.
+        var reply = new byte[2 + 96];
+        k.CopyTo(reply, 2);
+        using (var kwh = new KWH(reply, 2)) Assert.Equal(k, kwh.ArrayFromStruct());
     }
 
     [Fact]

@@ -102,6 +102,8 @@ public class Records
 
             for (int i = 0; i < 16; i++) pond.SetPollStatus(i % 2 == 0);
             Assert.Equal(87, pond.PollPercent);
+            for (int i = 0; i < 64; i++) pond.SetPollStatus(false);
+            Assert.Equal(0, pond.PollPercent);
 
             var v = new byte[70];
             v[2 + 36 + 2 * 5] = 44;
@@ -139,6 +141,12 @@ public class Records
             Assert.Equal(image[image.Length - 1], frame[255]);
         }
         Assert.Throws<Exception>(() => new BootLoad(new byte[100]));
+        using (var boot = new BootLoad())
+        {
+            Assert.False(boot.FileIsLoaded());
+            boot.FillFromArray(image);
+            Assert.True(boot.FileIsLoaded());
+        }
     }
 
     [Fact]
