@@ -70,6 +70,7 @@ public class Limits : IDisposable
         IsFilled = false;
         int x;
         LS = (LimitSettings *)Marshal.AllocHGlobal(34);
+        Module1.memset(LS, 0, 34);
         BuoyService = new _Item[2];
         CableTemp = new _Item[2];
         CableProbe = new _Item[2];
@@ -146,8 +147,8 @@ public class Limits : IDisposable
     }
 
     /// <summary>
-    /// Requires both a successful fill and a matching checksum. A valid checksum over uninitialized
-    /// memory alone does not count.
+    /// Requires both a successful fill and a matching checksum. A valid checksum over a block that
+    /// was never filled does not count.
     /// </summary>
     public bool LimitsReady()
     {

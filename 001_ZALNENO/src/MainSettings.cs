@@ -175,13 +175,13 @@ unsafe public class MainSettings : IDisposable
         FillFromArray(ByteArray, offset);
     }
     /// <summary>
-    /// Same layout as the other constructor but the native block keeps whatever Module1.@new
-    /// returns until filled.
+    /// Same layout as the other constructor but the native block is zeros until filled.
     /// </summary>
     public MainSettings()
     {
         //Define structures
         MS = (MAINSETTINGS*)Module1.@new((uint)sizeof(MAINSETTINGS));
+        Module1.memset(MS, 0, (uint)sizeof(MAINSETTINGS));
         //Create objects
         AeratorAmpLimit = new _AmpLimit[12];
         for (int i = 0; i < 12; i++) { AeratorAmpLimit[i] = new _AmpLimit((AMPLIMIT*)((IntPtr)MS + 8 + i * sizeof(AMPLIMIT))); }

@@ -27,6 +27,7 @@ namespace ZALNENO
 			LocalSettings* lPtr;
 			lPtr = (LocalSettings*)@new(220);
 			LS = lPtr;
+			memset(LS, 0, 220);
 		}
 
 		private void Class_Terminate()

@@ -182,6 +182,7 @@ namespace ZALNENO
         public unsafe PickAndChoose()
         {
             PACS = (PickAndChooseSettings*)Marshal.AllocHGlobal(72).ToPointer();
+            Module1.memset(PACS, 0, 72);
 
             for (int i = 0; i < 2; i++)
             {

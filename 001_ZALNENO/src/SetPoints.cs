@@ -34,6 +34,7 @@ public class SetPoints : IDisposable
         // The whole block is one 176-byte unmanaged buffer, and every accessor object created
         // below keeps a raw pointer into it. Those accessors must not be used after Dispose.
         MySetPoints = (SETPOINTSETTINGS*)Marshal.AllocHGlobal(176);
+        Module1.memset(MySetPoints, 0, 176);
         Aerator = new _Aerator[12];
         Tractor = new _SetPoint[3];
         Period = new _TP[4];

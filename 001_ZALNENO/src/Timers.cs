@@ -290,6 +290,7 @@ unsafe public class Timers	: IDisposable
 	{
 		//Define structures
         TMR = (TIMERS*)Module1.@new((uint)sizeof(TIMERS));
+        Module1.memset(TMR, 0, (uint)sizeof(TIMERS));
         Timer = new _OOPTimer[8];
         for (int i = 0; i < 8; i++) { Timer[i] = new _OOPTimer((OOP_TIMER*)((IntPtr)TMR + i * sizeof(OOP_TIMER))); }
 

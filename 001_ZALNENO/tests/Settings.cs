@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 using ZALNENO;
 
@@ -82,7 +83,23 @@ public unsafe class Settings
             Assert.Equal(0x08, bytes[96 + 11]);
             Assert.Equal(5, bytes[12 + 13]);
         }
+
+        // A new empty block is zeros, even in memory that a freed block of ones left behind.
+        new PickAndChoose(Ones(72), 0).Dispose();
+        using (var pac = new PickAndChoose()) Assert.Equal(new byte[72], pac.ArrayFromStruct());
+        new Limits(Ones(34), 0).Dispose();
+        using (var lim = new Limits()) Assert.Equal(new byte[34], lim.ArrayFromStruct());
+        new SetPoints(Ones(176), 0).Dispose();
+        using (var sp = new SetPoints()) Assert.Equal(new byte[176], sp.ArrayFromStruct());
+        new MainSettings(Ones(MainSettings.SizeOf()), 0).Dispose();
+        using (var ms = new MainSettings()) Assert.Equal(new byte[MainSettings.SizeOf()], ms.ArrayFromStruct());
+        new PicSettings(Ones(220), 0).Dispose();
+        using (var pic = new PicSettings()) Assert.Equal(new byte[220], pic.ArrayFromStruct());
+        new Timers(Ones(Timers.SizeOf()), 0).Dispose();
+        using (var tmr = new Timers()) Assert.Equal(new byte[Timers.SizeOf()], tmr.ArrayFromStruct());
     }
+
+    static byte[] Ones(int n) => Enumerable.Repeat((byte)0xFF, n).ToArray();
 
     [Fact]
     public void SmallSettingsBlocks()
