@@ -583,6 +583,7 @@ namespace ZALNENO
 				buttonColor[k] = UTLS.IndicatorColors.Gray;
 			}
 			Status = (Norvizo93._NorvizoStatus*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
+			Module1.memset(Status, 0, (uint)SizeOf());
 			FillFromArray(ByteArray, offset);
 		}
 		/// <summary>
