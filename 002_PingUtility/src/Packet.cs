@@ -560,8 +560,10 @@ namespace Ping_Utility
                         this.RF_Data = new System.IO.MemoryStream();
                         // The ID, source (2), RSSI and option bytes already make up 5 of the
                         // Length bytes, so the count starts there and Receive stops when the data
-                        // completes Length.
+                        // completes Length. A frame with no data goes straight to its checksum.
                         this.ByteCount = 5;
+                        if (this.ByteCount >= this.Length)
+                            this.PacketState = ReceiveState.Checksum;
                         break;
 
                     case ReceiveState.Receive:
@@ -828,10 +830,12 @@ namespace Ping_Utility
                         {
                             MyCrc.WriteStream(CurrentByte);
                             // Source (2), destination (2) and the marker already make up 5 of the
-                            // Length bytes.
+                            // Length bytes. A frame with no data goes straight to its CRC.
                             ByteCount = (int)5;
                             RF_Data = new System.IO.MemoryStream();
                             PacketState = ReceiveState.Receive;
+                            if (ByteCount >= (int)(Length))
+                                PacketState = ReceiveState.Checksum1;
                             break;
                         }
                         PacketErrorEvent(PacketError.EndDelimiter);
@@ -842,8 +846,6 @@ namespace Ping_Utility
                         ByteCount++;
                         RF_Data.WriteByte(CurrentByte);
                         MyCrc.WriteStream(CurrentByte);
-                        // At least one data byte is always read in Receive, even when Length is 5
-                        // or less.
                         if (ByteCount >= (int)(Length))
                             PacketState = ReceiveState.Checksum1;
                         break;

@@ -52,6 +52,11 @@ public class PacketTests
         decoder.StreamInput(Text(new byte[] { 0x7E, 0, 5, 0x42 }));
         Assert.Equal(new[] { APIDecoder.PacketError.Checksum, APIDecoder.PacketError.ByteLength, APIDecoder.PacketError.ID }, errors.ToArray());
         Assert.Single(got);
+        // A frame with no data goes straight to its checksum, and the frame after it still decodes.
+        decoder.StreamInput(Text(RxFrame(0x3EB4, 0x40, new byte[0])) + Text(RxFrame(0x3EB5, 0x40, new byte[0])));
+        Assert.Equal(3, got.Count);
+        Assert.Empty(got[1].RFdata);
+        Assert.Equal(0x3EB5, got[2].Source_address);
     }
 
     [Fact]
