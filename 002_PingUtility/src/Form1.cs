@@ -328,6 +328,7 @@ namespace Ping_Utility
                 // The modem side runs at 115200 baud, matching the setting shown on the port
                 // group.
                 XtendUart.BaudRate = 115200;
+                XtendUart.DataReceived -= new SerialDataReceivedEventHandler(XtendUart_DataReceived);
                 XtendUart.DataReceived += new SerialDataReceivedEventHandler(XtendUart_DataReceived);
                 XtendUart.WriteTimeout = 10000;
                 Application.DoEvents();
@@ -708,6 +709,7 @@ namespace Ping_Utility
                 temp.Dispose();
                 return;
             }
+            background.Dispose();
             background = new SolidBrush(Color.Black);
             for (int i = 0; i < 50; i++) {
                 try {
@@ -729,6 +731,10 @@ namespace Ping_Utility
 
         private void buttonStartLog_Click(object sender, EventArgs e)
         {
+            if (!XtendUart.IsOpen) {
+                MessageBox.Show("Please open port first");
+                return;
+            }
             if (SpectrumAnalize) {
                 SpectrumAnalize = false;
                 XtendUart.Write("atcn\r\n");
@@ -947,11 +953,10 @@ namespace Ping_Utility
 
         private void buttonConvertLog_Click(object sender, EventArgs e)
         {
-            if (LogFileName == "") {
+            if (LogFileName == "" || !File.Exists(LogFileName)) {
                 return;
             }
-            // Every ".csv" in the path is replaced, not just the extension.
-            String kmlFileName = LogFileName.Replace(".csv", ".kml");
+            String kmlFileName = Path.ChangeExtension(LogFileName, ".kml");
             String kmlHeader = Ping_Utility.Properties.Resources.GpsHeader;
             String kmlTemplate = Ping_Utility.Properties.Resources.GpsTemplate;
             String kmlFooter = Ping_Utility.Properties.Resources.GpsFooter;

@@ -140,6 +140,11 @@ public class Form1Tests : IClassFixture<StandIns>, IDisposable
         Click("StartStop_Click");
         Assert.Equal("Open", Field<Button>("StartStop").Text);
         Assert.False(Field<SerialPort>("XtendUart").IsOpen);
+        // A logging run on the closed port is refused with a message.
+        Field<ComboBox>("comboDev1").SelectedItem = "Loopback";
+        Field<TextBox>("textDev1").Text = "3EB3";
+        Click("buttonStartLog_Click");
+        Assert.Equal(1, dialogs);
         Click("StartStop_Click");
         Assert.Equal("Close", Field<Button>("StartStop").Text);
         Assert.True(Field<SerialPort>("XtendUart").IsOpen);
@@ -263,7 +268,17 @@ public class Form1Tests : IClassFixture<StandIns>, IDisposable
         Assert.Contains("<coordinates>-88.039900,30.695400</coordinates>", kml);
         Assert.Contains("3EB3 100%", kml);
         Assert.Equal(0, dialogs);
+
+        // A log named in upper case keeps its rows; a log not written yet converts to nothing.
+        string upper = csv.Replace(".csv", ".CSV");
+        File.Copy(csv, upper);
+        typeof(Form1).GetField("LogFileName", Private).SetValue(form, upper);
+        Click("buttonConvertLog_Click");
+        Assert.Equal(File.ReadAllText(csv), File.ReadAllText(upper));
+        typeof(Form1).GetField("LogFileName", Private).SetValue(form, csv + ".new.csv");
+        Click("buttonConvertLog_Click");
         File.Delete(csv);
+        File.Delete(upper);
         File.Delete(csv.Replace(".csv", ".kml"));
     }
 
