@@ -16,7 +16,7 @@ sleep 2
 INI='/usr/share/PingUtility\\PingUtility.ini'
 [ -e "$INI" ] || printf 'XtendPort=/dev/ttyUSB0\r\nGpsPort=/dev/ttyUSB1\r\n' > "$INI"
 if [ -n "$DISPLAY" ]; then
-    env $PING_ENV mono 002_PingUtility/src/bin/Debug/net48/PingUtility.exe
+    env $PING_ENV mono PingUtility/src/bin/Debug/net48/PingUtility.exe
 else
-    env $PING_ENV xvfb-run -a -s "-screen 0 1024x768x24" mono 002_PingUtility/src/bin/Debug/net48/PingUtility.exe
+    env $PING_ENV xvfb-run -a -s "-screen 0 1024x768x24" mono PingUtility/src/bin/Debug/net48/PingUtility.exe
 fi
