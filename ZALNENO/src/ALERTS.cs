@@ -52,12 +52,12 @@ namespace ZALNENO
             Alerts = (_Alerts*)Marshal.AllocHGlobal(8);
         }
 
-        private void ddtor()
+        private void Destruct()
         {
-            this.dtor();
+            this.ReleaseNative();
         }
 
-        private unsafe void dtor()
+        private unsafe void ReleaseNative()
         {
             Marshal.FreeHGlobal((IntPtr)Alerts);
             Alerts = null;
@@ -711,11 +711,11 @@ namespace ZALNENO
 		{
 			if (disposing)
 			{
-				ddtor();
+				Destruct();
 			}
 			else
 			{
-				dtor();
+				ReleaseNative();
 			}
 		}
 

@@ -164,13 +164,13 @@ namespace ZALNENO
                 LogItem = (_Aerator_Run_Log*)Marshal.AllocHGlobal(0x88);
             }
 
-            private void ddtor()
+            private void Destruct()
             {
-                this.dtor();
+                this.ReleaseNative();
             }
 
 
-            private unsafe void dtor()
+            private unsafe void ReleaseNative()
             {
                 Marshal.FreeHGlobal((IntPtr)LogItem);
                 LogItem = null;
@@ -278,11 +278,11 @@ namespace ZALNENO
             {
                 if (disposing)
                 {
-                    ddtor();
+                    Destruct();
                 }
                 else
                 {
-                    dtor();
+                    ReleaseNative();
                 }
             }
 

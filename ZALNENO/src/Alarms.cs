@@ -34,11 +34,11 @@ namespace ZALNENO
             Alarms = (_Alarms*)Marshal.AllocHGlobal(8);
         }
 
-        private void DestroyObject()
+        private void Destruct()
         {
-            FreeObject();
+            ReleaseNative();
         }
-        private void FreeObject()
+        private void ReleaseNative()
         {
             Marshal.FreeHGlobal((IntPtr)Alarms);
             Alarms = null;
@@ -443,11 +443,11 @@ namespace ZALNENO
         {
             if (disposing == true)
             {
-                DestroyObject();
+                Destruct();
             }
             else
             {
-                FreeObject();
+                ReleaseNative();
             }
         }
 

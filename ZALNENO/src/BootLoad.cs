@@ -33,12 +33,12 @@ namespace ZALNENO
 			IsReady = false;
 		}
 
-		private void Class_Terminate()
+		private void Destruct()
 		{
-			Class_Terminate_cpp();
+			ReleaseNative();
 		}
 
-		private unsafe void Class_Terminate_cpp()
+		private unsafe void ReleaseNative()
 		{
 			Module1.delete(EncryptedFile);
 			EncryptedFile = null;
@@ -155,12 +155,12 @@ namespace ZALNENO
 		{
 			if (Disposing)
 			{
-				Class_Terminate();
+				Destruct();
 			}
 			else
 			{
 				// Included in case of Finalize
-				Class_Terminate_cpp();
+				ReleaseNative();
 			}
 		}
 

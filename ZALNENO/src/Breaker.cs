@@ -174,12 +174,12 @@ namespace ZALNENO
 			}
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private unsafe void __dispose()
+		private unsafe void ReleaseNative()
 		{
 			Marshal.FreeHGlobal(new IntPtr(BR));
 			BR = null;
@@ -233,11 +233,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		public void Dispose()

@@ -49,13 +49,13 @@ namespace ZALNENO
 
         #region IDisposable Members
 
-        private void ddtor()
+        private void Destruct()
         {
-            this.dtor();
+            this.ReleaseNative();
         }
 
 
-        private unsafe void dtor()
+        private unsafe void ReleaseNative()
         {
             Marshal.FreeHGlobal((IntPtr)LogItems);
             LogItems = null;
@@ -164,11 +164,11 @@ namespace ZALNENO
 		{
 			if (disposing)
 			{
-				ddtor();
+				Destruct();
 			}
 			else
 			{
-				dtor();
+				ReleaseNative();
 			}
 		}
 

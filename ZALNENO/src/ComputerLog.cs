@@ -38,12 +38,12 @@ namespace ZALNENO		//Computer Amps Log
 			ThisLength = 3072;
 		}
 
-		private void Class_Terminate()
+		private void Destruct()
 		{
-			Class_Terminate_cpp();
+			ReleaseNative();
 		}
 
-		private unsafe void Class_Terminate_cpp()
+		private unsafe void ReleaseNative()
 		{
 			delete(Ptr);
 			Ptr = null;
@@ -213,12 +213,12 @@ namespace ZALNENO		//Computer Amps Log
 		{
 			if (Disposing)
 			{
-				Class_Terminate();
+				Destruct();
 			}
 			else
 			{
 				// Included in case of Finalize
-				Class_Terminate_cpp();
+				ReleaseNative();
 			}
 		}
 

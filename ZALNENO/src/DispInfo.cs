@@ -34,12 +34,12 @@ namespace ZALNENO
             
         }
 
-        private void FreeAll()
+        private void Destruct()
         {
-            _DeleteAll();
+            ReleaseNative();
         }
         
-        private unsafe void _DeleteAll()
+        private unsafe void ReleaseNative()
         {
             Module1.delete(MyDispInfo);
             MyDispInfo = null;
@@ -755,13 +755,13 @@ namespace ZALNENO
 		}
 
 		#region IDisposable Members
-		protected virtual void Dispose(bool a)
+		protected virtual void Dispose(bool disposing)
 		{
 			// Both branches release the native block, so any _Access or _BitAccess taken earlier
 			// becomes invalid.
-			if(a){FreeAll();}
+			if(disposing){Destruct();}
 			else{
-                _DeleteAll();
+                ReleaseNative();
 			}
 		}
 

@@ -200,18 +200,18 @@ namespace ZALNENO
         {
             if (disposing)
             {
-                DisposeManagedResources();
+                Destruct();
             }
             else
             {
-                DisposeUnManagedResources();
+                ReleaseNative();
             }
         }
-        private unsafe void DisposeManagedResources()
+        private unsafe void Destruct()
         {
-            DisposeUnManagedResources();
+            ReleaseNative();
         }
-        private unsafe void DisposeUnManagedResources()
+        private unsafe void ReleaseNative()
         {
             Marshal.FreeHGlobal(new IntPtr((void*)MyStatus));
             MyStatus = null;

@@ -44,12 +44,12 @@ namespace ZALNENO
             length = ArrayLength;
         }
 
-        private void ddtor()
+        private void Destruct()
         {
-            this.dtor();
+            this.ReleaseNative();
         }
 
-        private unsafe void dtor()
+        private unsafe void ReleaseNative()
         {
             Marshal.FreeHGlobal((IntPtr)LogItems);
             LogItems = null;
@@ -145,11 +145,11 @@ namespace ZALNENO
 		{
 			if (disposing)
 			{
-				ddtor();
+				Destruct();
 			}
 			else
 			{
-				dtor();
+				ReleaseNative();
 			}
 		}
 

@@ -200,12 +200,12 @@ namespace ZALNENO
 			}
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private unsafe void __dispose()
+		private unsafe void ReleaseNative()
 		{
 			Marshal.FreeHGlobal(new IntPtr(MT));
 			MT = null;
@@ -257,11 +257,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		public void Dispose()

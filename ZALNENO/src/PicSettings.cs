@@ -30,12 +30,12 @@ namespace ZALNENO
 			memset(LS, 0, 220);
 		}
 
-		private void Class_Terminate()
+		private void Destruct()
 		{
-			Class_Terminate_cpp();
+			ReleaseNative();
 		}
 
-		private unsafe void Class_Terminate_cpp()
+		private unsafe void ReleaseNative()
 		{
 			delete(LS);
 			LS = null;
@@ -104,12 +104,12 @@ namespace ZALNENO
 		{
 			if (Disposing)
 			{
-				Class_Terminate();
+				Destruct();
 			}
 			else
 			{
 				// Included in case of Finalize
-				Class_Terminate_cpp();
+				ReleaseNative();
 			}
 		}
 

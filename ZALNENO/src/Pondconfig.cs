@@ -40,17 +40,17 @@ namespace ZALNENO
 			{
 				// Each accessor gets its own 424-byte slice of the shared block. Pond 2, for
 				// example, starts at byte 848. The accessors do not own the memory, so none may be
-				// used after ReleaseMemory.
+				// used after ReleaseNative.
 				this.Pond[index] = new PondConfig._Access((_PondConfig*)((byte*)this.MyPondConfig + index * 424));
 			}
 		}
 
-		private void disposed()
+		private void Destruct()
 		{
-			this.ReleaseMemory();
+			this.ReleaseNative();
 		}
 
-		private unsafe void ReleaseMemory()
+		private unsafe void ReleaseNative()
 		{
 			Module1.delete((void*)this.MyPondConfig);
 			this.MyPondConfig = null;
@@ -110,17 +110,17 @@ namespace ZALNENO
 		}
 
 		/// <summary>
-		/// Both branches end in ReleaseMemory. disposing only decides whether it is reached through
-		/// disposed().
+		/// Both branches end in ReleaseNative. disposing only decides whether it is reached through
+		/// Destruct().
 		/// </summary>
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			if (disposing)
             {
-				this.disposed();
+				this.Destruct();
 				return;
 			}
-			this.ReleaseMemory();
+			this.ReleaseNative();
 		}
 
 		public void Dispose()

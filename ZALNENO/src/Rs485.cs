@@ -92,12 +92,12 @@ namespace ZALNENO
 			}
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private unsafe void __dispose()
+		private unsafe void ReleaseNative()
 		{
 			Marshal.FreeHGlobal(new IntPtr(kwh));
 			kwh = null;
@@ -144,11 +144,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		public void Dispose()
@@ -242,12 +242,12 @@ namespace ZALNENO
 			SetState = ModeSet.State.Off;
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private void __dispose()
+		private void ReleaseNative()
 		{
 		}
 		
@@ -258,11 +258,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		public void Dispose()
@@ -344,12 +344,12 @@ namespace ZALNENO
 			SetState = SetTest.State.None;
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private void __dispose()
+		private void ReleaseNative()
 		{
 		}
 
@@ -360,11 +360,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		public void Dispose()
@@ -398,12 +398,12 @@ namespace ZALNENO
 			DT = (DATETIME*)Marshal.AllocHGlobal(SizeOf()).ToPointer();			
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private unsafe void __dispose()
+		private unsafe void ReleaseNative()
 		{
 			Marshal.FreeHGlobal(new IntPtr(DT));
 			DT = null;
@@ -482,11 +482,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		public void Dispose()
@@ -599,12 +599,12 @@ namespace ZALNENO
 			Status = (Norvizo93._NorvizoStatus*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
 		}
 
-		private void _Dispose()
+		private void Destruct()
 		{
-			__dispose();
+			ReleaseNative();
 		}
 		
-		private unsafe void __dispose()
+		private unsafe void ReleaseNative()
 		{
 			Marshal.FreeHGlobal(new IntPtr(Status));
 			Status = null;
@@ -774,11 +774,11 @@ namespace ZALNENO
 		{
 			if (disposeIt)
 			{
-				_Dispose();
+				Destruct();
 			}
 			else
 			{
-				__dispose();
+				ReleaseNative();
 			}
 		}
 		/// <summary>

@@ -56,12 +56,12 @@ namespace ZALNENO
         }
 
 
-        private void ddtor()
+        private void Destruct()
         {
-            this.dtor();
+            this.ReleaseNative();
         }
 
-        private unsafe void dtor()
+        private unsafe void ReleaseNative()
         {
             Marshal.FreeHGlobal((IntPtr)LogItems);
             LogItems = null;
@@ -128,11 +128,11 @@ namespace ZALNENO
 		{
 			if (disposing)
 			{
-				ddtor();
+				Destruct();
 			}
 			else
 			{
-				dtor();
+				ReleaseNative();
 			}
 		}
 

@@ -55,12 +55,12 @@ namespace ZALNENO
 			ThreadLock = new object();
 		}
 
-		private void Class_Terminate()
+		private void Destruct()
 		{
-			Class_Terminate_cpp();
+			ReleaseNative();
 		}
 
-		private unsafe void Class_Terminate_cpp()
+		private unsafe void ReleaseNative()
 		{
 			delete(TA);
 			TA = null;
@@ -105,12 +105,12 @@ namespace ZALNENO
 		{
 			if (Disposing)
 			{
-				Class_Terminate();
+				Destruct();
 			}
 			else
 			{
 				// Included in case of Finalize
-				Class_Terminate_cpp();
+				ReleaseNative();
 			}
 		}
 

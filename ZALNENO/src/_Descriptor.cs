@@ -27,16 +27,16 @@ namespace ZALNENO
         /// </summary>
         unsafe private int* LengthIndex;
 
-        private void fx()
+        private void Destruct()
         {
-            fy();
+            ReleaseNative();
         }
 
         /// <summary>
         /// Releases all three native buffers. Every query method reads through these pointers, so
         /// none may be called after this runs.
         /// </summary>
-        private unsafe void fy()
+        private unsafe void ReleaseNative()
         {
             Module1.delete((void*)Ptr);
             Module1.delete((void*)Index);
@@ -687,11 +687,11 @@ namespace ZALNENO
         {
             if (disposing)
             {
-                fx();
+                Destruct();
             }
             else
             {
-                fy();
+                ReleaseNative();
             }
         }
 
