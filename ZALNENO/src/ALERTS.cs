@@ -67,8 +67,7 @@ namespace ZALNENO
 
         public static int SizeOf()
         {
-            int SizeOf = 8;
-            return SizeOf;
+            return 8;
         }
 
         /// <summary>
@@ -118,8 +117,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool AeratorMid(int Aerator)
         {
-            bool AeratorMid = (AlertGet(0, Aerator) != 0);
-            return AeratorMid;
+            return (AlertGet(0, Aerator) != 0);
         }
 
         /// <summary>
@@ -142,8 +140,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool TestMid(int Buoy)
         {
-            bool TestMid = (AlertGet(1, Buoy) != 0);
-            return TestMid;
+            return (AlertGet(1, Buoy) != 0);
         }
 
         public void CalMid(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -161,8 +158,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool CalMid(int Buoy)
         {
-            bool CalMid = (AlertGet(2, Buoy) != 0);
-            return CalMid;
+            return (AlertGet(2, Buoy) != 0);
         }
 
         public void IntLowDo(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -180,8 +176,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IntLowDo(int Buoy)
         {
-            bool IntLowDo = (AlertGet(3, Buoy) != 0);
-            return IntLowDo;
+            return (AlertGet(3, Buoy) != 0);
         }
 
         public void BuoyService(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -199,8 +194,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool BuoyService(int Buoy)
         {
-            bool BuoyServicemethod = (AlertGet(4, Buoy) != 0);
-            return BuoyServicemethod;
+            return (AlertGet(4, Buoy) != 0);
         }
 
         public void CableTemp(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -218,8 +212,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool CableTemp(int Buoy)
         {
-            bool CableTemp = (AlertGet(5, Buoy) != 0);
-            return CableTemp;
+            return (AlertGet(5, Buoy) != 0);
         }
 
         public void CableProbe(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -237,8 +230,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool CableProbe(int Buoy)
         {
-            bool CableProbe = (AlertGet(6, Buoy) != 0);
-            return CableProbe;
+            return (AlertGet(6, Buoy) != 0);
         }
 
         public void ProbeUnstable(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -256,8 +248,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool ProbeUnstable(int Buoy)
         {
-            bool ProbeUnstable = (AlertGet(7, Buoy) != 0);
-            return ProbeUnstable;
+            return (AlertGet(7, Buoy) != 0);
         }
 
         public void TempRange(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -275,8 +266,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool TempRange(int Buoy)
         {
-            bool TempRange = (AlertGet(8, Buoy) != 0);
-            return TempRange;
+            return (AlertGet(8, Buoy) != 0);
         }
 
         public void WaterInBuoy(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -294,8 +284,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool WaterInBuoy(int Buoy)
         {
-            bool WaterInBuoy = (AlertGet(9, Buoy) != 0);
-            return WaterInBuoy;
+            return (AlertGet(9, Buoy) != 0);
         }
 
         public void RapidDo(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -313,8 +302,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool RapidDo(int Buoy)
         {
-            bool RapidDo = (AlertGet(10, Buoy) != 0);
-            return RapidDo;
+            return (AlertGet(10, Buoy) != 0);
         }
 
         public void Prior24(int Buoy, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -332,8 +320,7 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Prior24(int Buoy)
         {
-            bool Prior24 = (AlertGet(11, Buoy) != 0);
-            return Prior24;
+            return (AlertGet(11, Buoy) != 0);
         }
 
         /// <summary>
@@ -343,15 +330,13 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Barometer()
         {
-            bool Barometer = ((Alerts->HighBits >> 4 & 1) != 0);
-            return Barometer;
+            return ((Alerts->HighBits >> 4 & 1) != 0);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Generator()
         {
-            bool Generator = ((Alerts->HighBits >> 5 & 1) != 0);
-            return Generator;
+            return ((Alerts->HighBits >> 5 & 1) != 0);
         }
 
         public unsafe void CO2([MarshalAs(UnmanagedType.U1)] bool value)
@@ -370,23 +355,20 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool CO2()
         {
-            bool CO2 = ((Alerts->HighBits >> 3 & 1) != 0);
-            return CO2;
+            return ((Alerts->HighBits >> 3 & 1) != 0);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool OnHand()
         {
-            bool OnHand = ((Alerts->HighBits >> 2 & 1) != 0);
-            return OnHand;
+            return ((Alerts->HighBits >> 2 & 1) != 0);
         }
 
         public unsafe UInt64 Allbits
         {
             get
             {
-                UInt64 Allbits = Alerts->AllBits;
-                return Allbits;
+                return Alerts->AllBits;
             }
             set
             {

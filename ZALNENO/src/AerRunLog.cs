@@ -178,8 +178,7 @@ namespace ZALNENO
 
             public static int SizeOf()
             {
-                int SizeOf = 0x88;
-                return SizeOf;
+                return 0x88;
             }
 
             /// <summary>
@@ -188,14 +187,12 @@ namespace ZALNENO
             /// </summary>
             public unsafe Int32 CalcLocation(Int32 Location)
             {
-                Int32 CalcLocation = ((0x3f & LogItem->AerLocation) - Location - 1) & 0x3f;
-                return CalcLocation;
+                return ((0x3f & LogItem->AerLocation) - Location - 1) & 0x3f;
             }
 
             public unsafe DateTime ReadTime()
             {
-                DateTime ReadTime = UTLS.TimeConversion(LogItem->Datetime);
-                return ReadTime;
+                return UTLS.TimeConversion(LogItem->Datetime);
             }
 
             [return: MarshalAs(UnmanagedType.U1)]
@@ -203,8 +200,7 @@ namespace ZALNENO
             {
                 // Tests the top 6 bits of the first 32-bit word, bits 26-31 of the DATETIME.
                 // Values 0-12 give false.
-                bool TimeValid = ((*(UInt32*)LogItem >> 0x1a & 0x3f) > 12);
-                return TimeValid;
+                return ((*(UInt32*)LogItem >> 0x1a & 0x3f) > 12);
             }
 
             public unsafe Int32 Amps(Int32 Location)
@@ -212,8 +208,7 @@ namespace ZALNENO
                 UInt16* p;
                 // Each slot packs current in bits 0-11, Mark in bits 12-13 and a status in bits
                 // 14-15. Here the current is bits 0-11, from 0 to 4095.
-                Int32 Amps = (*((p = &LogItem->AerAmps0) + CalcLocation(Location)) & 0xfff);
-                return Amps;
+                return (*((p = &LogItem->AerAmps0) + CalcLocation(Location)) & 0xfff);
             }
 
             [return: MarshalAs(UnmanagedType.U1)]
@@ -221,15 +216,13 @@ namespace ZALNENO
             {
                 UInt16* p;
                 // Only status 1 counts as valid. Status values 0, 2 and 3 all return false.
-                bool Valid = ((p = &LogItem->AerAmps0)[CalcLocation(Location)] >> 14 & 3) == 1;
-                return Valid;
+                return ((p = &LogItem->AerAmps0)[CalcLocation(Location)] >> 14 & 3) == 1;
             }
 
             public unsafe Int32 Mark(Int32 Location)
             {
                 UInt16* p;
-                Int32 Mark = (p = &LogItem->AerAmps0)[CalcLocation(Location)] >> 12 & 3;
-                return Mark;
+                return (p = &LogItem->AerAmps0)[CalcLocation(Location)] >> 12 & 3;
             }
 
             public unsafe void FillFromArray(Byte[] ByteArray, Int32 offset)

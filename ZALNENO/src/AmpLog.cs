@@ -26,34 +26,24 @@ namespace ZALNENO
 
         public static int SizeOf()
         {
-            int functionReturnValue = 0;
-            functionReturnValue = BlockSize * 20;
-            return functionReturnValue;
+            return BlockSize * 20;
         }
         public unsafe DateTime ReadTime(int Log)
         {
-            DateTime functionReturnValue;
-            functionReturnValue = UTLS.TimeConversion(LogItems[Log].TimeDate);
-            return functionReturnValue;
+            return UTLS.TimeConversion(LogItems[Log].TimeDate);
         }
         public unsafe int AeratorAmps(int Location, int A)
         {
-            int functionReturnValue;
-            functionReturnValue = LogItems[Location].AeratorAmps[A];
-            return functionReturnValue;
+            return LogItems[Location].AeratorAmps[A];
         }
 
         public unsafe int TestAmps(int Location, int Buoy)
         {
-            int functionReturnValue;
-            functionReturnValue = LogItems[Location].TestAmps[Buoy];
-            return functionReturnValue;
+            return LogItems[Location].TestAmps[Buoy];
         }
         public unsafe int CalAmps(int Location, int Buoy)
         {
-            int functionReturnValue;
-            functionReturnValue = LogItems[Location].CalAmps[Buoy];
-            return functionReturnValue;
+            return LogItems[Location].CalAmps[Buoy];
         }
 
         public unsafe void FillBlockFromArray(byte[] ByteArray, int Group)
@@ -75,9 +65,7 @@ namespace ZALNENO
         {
             get
             {
-                int functionReturnValue = 0;
-                functionReturnValue = length;
-                return functionReturnValue;
+                return length;
             }
         }
 

@@ -21,90 +21,66 @@ namespace ZALNENO
 
         public static int SizeOf()
         {
-            int functionReturnValue = 0;
-            functionReturnValue = 24;
-            return functionReturnValue;
+            return 24;
         }
 
         public int Length
         {
             get
             {
-                int functionReturnValue = 0;
-                functionReturnValue = length;
-                return functionReturnValue;
+                return length;
             }
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Buoy1(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x01) == 0x01);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x01) == 0x01);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Buoy2(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x02) == 0x02);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x02) == 0x02);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Single_1(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x04) == 0x04);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x04) == 0x04);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Single_2(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x08) == 0x08);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x08) == 0x08);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Daily_1(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x10) == 0x10);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x10) == 0x10);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Daily_2(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x20) == 0x20);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x20) == 0x20);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Multi_1(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x40) == 0x40);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x40) == 0x40);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Multi_2(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x80) == 0x80);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x80) == 0x80);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool ER(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x100) == 0x100);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x100) == 0x100);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool MinRun(int Location)
         {
-            bool functionReturnValue = false;
-            functionReturnValue = ((LogItems[Location].BuoyCtrl & 0x200) == 0x200);
-            return functionReturnValue;
+            return ((LogItems[Location].BuoyCtrl & 0x200) == 0x200);
         }
         public unsafe void FillBlockFromArray(byte[] ByteArray, int offset)
         {

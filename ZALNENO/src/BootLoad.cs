@@ -46,16 +46,13 @@ namespace ZALNENO
 
 		public static int Size_Of_File()
 		{
-			int result = 467732;
-			return result;
+			return 467732;
 		}
 
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public bool FileIsLoaded()
 		{
-			bool result = false;
-			result = IsReady;
-			return result;
+			return IsReady;
 		}
 
 		public unsafe void FillFromArray(byte[] ByteArray)

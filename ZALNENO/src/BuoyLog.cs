@@ -34,8 +34,7 @@ namespace ZALNENO
 
         public static int SizeOf()
         {
-            int tmp = 256;
-            return (tmp);
+            return 256;
         }
         public void FillFromArray(Byte[] ByteArray, Int32 offset)
         {
@@ -77,16 +76,14 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Mark(Int32 loc)
         {
-            bool T = (((BRL->AmpLogSetPoint[loc]) >> 14) & 1) != 0 ? true : false;
-            return (T);
+            return (((BRL->AmpLogSetPoint[loc]) >> 14) & 1) != 0 ? true : false;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Last(Int32 loc)
         {
             // Bit 15 flags the last entry written, so callers can stop at the first index where
             // this is true.
-            bool T = (((BRL->AmpLogSetPoint[loc]) >> 15) & 1) != 0 ? true : false;
-            return (T);
+            return (((BRL->AmpLogSetPoint[loc]) >> 15) & 1) != 0 ? true : false;
         }
 
         #region IDisposable Members

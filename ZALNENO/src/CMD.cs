@@ -18,8 +18,7 @@ namespace ZALNENO
         {
             get
             {
-                byte value = (byte)((MemLoc>>8) & 0xFF);
-                return value;
+                return (byte)((MemLoc>>8) & 0xFF);
             }
             set
             {
@@ -37,8 +36,7 @@ namespace ZALNENO
         {
             get
             {
-                byte value = (byte)(MemLoc & 0xFF);
-                return value;
+                return (byte)(MemLoc & 0xFF);
             }
             set
             {

@@ -65,39 +65,33 @@ namespace ZALNENO
 
         public static int SizeOf()
         {
-            int SizeOf = ((BlockSize) * 0x0c);
-            return SizeOf;
+            return ((BlockSize) * 0x0c);
         }
 
         public unsafe DateTime ReadTime(Int32 Log)
         {
-            DateTime ReadTime = UTLS.TimeConversion(LogItems[Log].Datetime);
-            return ReadTime;
+            return UTLS.TimeConversion(LogItems[Log].Datetime);
         }
 
         public unsafe Int32 CaMv(Int32 Location)
         {
-            Int32 CaMv = (LogItems[Location].CaMv);
-            return CaMv;
+            return (LogItems[Location].CaMv);
         }
 
         public unsafe Int32 Temp(Int32 Location)
         {
-            Int32 Temp = LogItems[Location].Temp;
-            return Temp;
+            return LogItems[Location].Temp;
         }
 
         public unsafe Int32 Pressure(Int32 Location)
         {
-            Int32 Pressure = LogItems[Location].Pres;
-            return Pressure;
+            return LogItems[Location].Pres;
         }
 
         public unsafe Int32 CalcSolu(Int32 Location)
         {
             // Only the low 15 bits are returned. Bit 15 is dropped, so the result is 0 to 32767.
-            Int32 CalcSolu = (Int32)(LogItems[Location].CalcSolu & 0x7fff);
-            return CalcSolu;
+            return (Int32)(LogItems[Location].CalcSolu & 0x7fff);
         }
 
         public unsafe void FillBlockFromArray(Byte[] ByteArray, Int32 Group)
@@ -152,8 +146,7 @@ namespace ZALNENO
 		{
 			get 
 			{
-				Int32 Length = length;
-				return Length;
+				return length;
 			}
 		}
 

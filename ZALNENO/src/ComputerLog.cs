@@ -55,11 +55,7 @@ namespace ZALNENO		//Computer Amps Log
 		/// </summary>
 		public static int SizeOfSingle()
 		{
-			int result = 0;
-			int NewSize;
-			NewSize = 48;
-			result = NewSize;
-			return result;
+			return 48;
 		}
 
 		/// <summary>
@@ -249,9 +245,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((ushort)((*(ushort*)UpPtr >> 15) & ((1)))) != 0) ? true : false);
-					return result;
+					return ((((ushort)((*(ushort*)UpPtr >> 15) & ((1)))) != 0) ? true : false);
 				}
 				[param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				set
@@ -267,9 +261,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					int result = 0;
-					result = ((((ushort)((*(ushort*)UpPtr >> 0) & ((~((~0) << 15))))) >> 0));
-					return result;
+					return ((((ushort)((*(ushort*)UpPtr >> 0) & ((~((~0) << 15))))) >> 0));
 				}
 				set
 				{
@@ -291,9 +283,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					ushort result = 0;
-					result = *((ushort*)UpPtr);
-					return result;
+					return *((ushort*)UpPtr);
 				}
 				set
 				{
@@ -323,11 +313,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(*((ushort*)((IntPtr)Ptr + 36))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(*((ushort*)((IntPtr)Ptr + 36))) / 10;
 				}
 			}
 
@@ -359,11 +345,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 28) >> 0) & ((~((~0) << 15)))))) / 100;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 28) >> 0) & ((~((~0) << 15)))))) / 100;
 				}
 			}
 
@@ -410,12 +392,8 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
 					// Raw 0x80FA gives 250 / 10 = 25.0, because the on bit is dropped.
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 4) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 4) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -423,11 +401,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 6) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 6) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -435,11 +409,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 8) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 8) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -447,11 +417,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 10) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 10) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -459,11 +425,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 12) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 12) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -471,11 +433,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 14) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 14) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -483,11 +441,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 16) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 16) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -495,11 +449,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 18) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 18) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -507,11 +457,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 20) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 20) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -519,11 +465,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 22) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 22) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -531,11 +473,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 24) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 24) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -543,11 +481,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 26) >> 0) & ((~((~0) << 15)))))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 26) >> 0) & ((~((~0) << 15)))))) / 10;
 				}
 			}
 
@@ -559,11 +493,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 28) >> 0) & ((~((~0) << 15)))))) / 100;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 28) >> 0) & ((~((~0) << 15)))))) / 100;
 				}
 			}
 
@@ -571,11 +501,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 32) >> 0) & ((~((~0) << 15)))))) / 100;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 32) >> 0) & ((~((~0) << 15)))))) / 100;
 				}
 			}
 
@@ -583,11 +509,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 30) >> 0) & ((~((~0) << 15)))))) / 100;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 30) >> 0) & ((~((~0) << 15)))))) / 100;
 				}
 			}
 
@@ -595,11 +517,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 34) >> 0) & ((~((~0) << 15)))))) / 100;
-					result = ValueTemp;
-					return result;
+					return (double)(((ushort)((*(ushort*)((IntPtr)Ptr + 34) >> 0) & ((~((~0) << 15)))))) / 100;
 				}
 			}
 
@@ -647,11 +565,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(*((ushort*)((IntPtr)Ptr + 36))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(*((ushort*)((IntPtr)Ptr + 36))) / 10;
 				}
 			}
 			public unsafe string WaterTemp1
@@ -685,11 +599,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					double result = 0;
-					double ValueTemp;
-					ValueTemp = (double)(*((ushort*)((IntPtr)Ptr + 38))) / 10;
-					result = ValueTemp;
-					return result;
+					return (double)(*((ushort*)((IntPtr)Ptr + 38))) / 10;
 				}
 			}
 
@@ -722,9 +632,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 4) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 4) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 
@@ -733,9 +641,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 6) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 6) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer3
@@ -743,9 +649,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 8) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 8) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer4
@@ -753,9 +657,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 10) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 10) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer5
@@ -763,9 +665,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 12) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 12) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer6
@@ -773,9 +673,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 14) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 14) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer7
@@ -783,9 +681,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 16) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 16) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer8
@@ -793,9 +689,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 18) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 18) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer9
@@ -803,9 +697,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 20) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 20) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer10
@@ -813,9 +705,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 22) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 22) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer11
@@ -823,9 +713,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 24) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 24) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 			public unsafe bool Aer12
@@ -833,9 +721,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((((*(ushort*)((IntPtr)Ptr + 26) >> 15) & 1) != 0) ? true : false);
-					return result;
+					return ((((*(ushort*)((IntPtr)Ptr + 26) >> 15) & 1) != 0) ? true : false);
 				}
 			}
 		}
@@ -901,9 +787,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					DateTime result = new DateTime();
-					result = TimeConversion(*(DATETIME*)(UpPtr));
-					return result;
+					return TimeConversion(*(DATETIME*)(UpPtr));
 				}
 				set
 				{
@@ -919,9 +803,7 @@ namespace ZALNENO		//Computer Amps Log
 				[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				get
 				{
-					bool result = false;
-					result = ((*(byte*)((IntPtr)UpPtr + 44)) & 1) != 0;
-					return result;
+					return ((*(byte*)((IntPtr)UpPtr + 44)) & 1) != 0;
 				}
 				[param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				set

@@ -30,8 +30,7 @@ unsafe public class DOInfo	: IDisposable
         {
             get
             {
-              UInt16 lsCount = *((UInt16*)(MyPtr));
-              return lsCount;
+              return *((UInt16*)(MyPtr));
             }
         }
         /// <summary>
@@ -41,48 +40,42 @@ unsafe public class DOInfo	: IDisposable
         {
             get
             {
-                UInt16 lsCount = (UInt16)(*((Int16*)((IntPtr)MyPtr + 2)));
-                return lsCount;
+                return (UInt16)(*((Int16*)((IntPtr)MyPtr + 2)));
             }
         }
         public UInt16 CAMV
         {
             get
             {
-               UInt16 lsCount = *((UInt16*)((IntPtr)MyPtr + 4));
-               return lsCount;
+               return *((UInt16*)((IntPtr)MyPtr + 4));
             }
         }
         public UInt16 LastMV
         {
             get
             {
-               UInt16 lsCount = *((UInt16*)((IntPtr)MyPtr + 6));
-               return lsCount;
+               return *((UInt16*)((IntPtr)MyPtr + 6));
             }
         }
         public UInt16 CalcSolu
         {
             get
             {
-               UInt16 lsCount = *((UInt16*)((IntPtr)MyPtr + 8));
-               return lsCount;
+               return *((UInt16*)((IntPtr)MyPtr + 8));
             }
         }
         public UInt16 CAWT
         {
             get
             {
-               UInt16 lsCount = *((UInt16*)((IntPtr)MyPtr + 10));
-               return lsCount;
+               return *((UInt16*)((IntPtr)MyPtr + 10));
             }
         }
         public UInt16 CO2
         {
             get
             {
-               UInt16 lsCount = *((UInt16*)((IntPtr)MyPtr + 12));
-               return lsCount;
+               return *((UInt16*)((IntPtr)MyPtr + 12));
             }
         }
         /// <summary>
@@ -93,8 +86,7 @@ unsafe public class DOInfo	: IDisposable
         {
             get
             {
-                Status.BuoyStates lsCount = (Status.BuoyStates)(*((UInt16*)((IntPtr)MyPtr + 14)));
-                return lsCount;
+                return (Status.BuoyStates)(*((UInt16*)((IntPtr)MyPtr + 14)));
             }
         }
     }

@@ -24,46 +24,32 @@ namespace ZALNENO
 
         public unsafe ushort DO(int Buoy)
         {
-            ushort functionReturnValue;
-            functionReturnValue = MyStatus->DO[Buoy];
-            return functionReturnValue;
+            return MyStatus->DO[Buoy];
         }
         public unsafe ushort DampenedDO(int Buoy)
         {
-            ushort functionReturnValue;
-            functionReturnValue = MyStatus->DampenedDO[Buoy];
-            return functionReturnValue;
+            return MyStatus->DampenedDO[Buoy];
         }
         public unsafe Int16 WT(int Buoy)
         {
-            Int16 functionReturnValue;
-            functionReturnValue = MyStatus->WaterTemp[Buoy];
-            return functionReturnValue;
+            return MyStatus->WaterTemp[Buoy];
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool AeratorRunning(int Aerator)
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->AeratorAmps[Aerator] & (1 << 14)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->AeratorAmps[Aerator] & (1 << 14)) != 0);
         }
         public unsafe int AeratorAmps(int Aerator)
         {
-            int functionReturnValue;
-            functionReturnValue = (0x3FF & (MyStatus->AeratorAmps[Aerator]));
-            return functionReturnValue;
+            return (0x3FF & (MyStatus->AeratorAmps[Aerator]));
         }
         public unsafe int TestAmps(int Buoy)
         {
-            int functionReturnValue;
-            functionReturnValue = (0x3FF & (MyStatus->Buoys[Buoy].TestAmps));
-            return functionReturnValue;
+            return (0x3FF & (MyStatus->Buoys[Buoy].TestAmps));
         }
         public unsafe int CalAmps(int Buoy)
         {
-            int functionReturnValue;
-            functionReturnValue = (0x3FF & (MyStatus->Buoys[Buoy].CALAmps));
-            return functionReturnValue;
+            return (0x3FF & (MyStatus->Buoys[Buoy].CALAmps));
         }
         public unsafe string Version()
         {
@@ -87,44 +73,32 @@ namespace ZALNENO
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool MaintMode()
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->Mode & (1)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->Mode & (1)) != 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool SeineMode()
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->Mode & (1 << 1)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->Mode & (1 << 1)) != 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Buoy1Off()
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->Mode & (1 << 2)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->Mode & (1 << 2)) != 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Buoy2Off()
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->Mode & (1 << 3)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->Mode & (1 << 3)) != 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool GeneratorOn()
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->Mode & (1 << 4)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->Mode & (1 << 4)) != 0);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool DampDoActive()
         {
-            bool functionReturnValue;
-            functionReturnValue = ((MyStatus->Mode & (1 << 5)) != 0);
-            return functionReturnValue;
+            return ((MyStatus->Mode & (1 << 5)) != 0);
         }
         public enum BuoyStates : int
         {
@@ -155,9 +129,7 @@ namespace ZALNENO
         }
         public unsafe BuoyStates BuoyState(int Buoy)
         {
-            BuoyStates functionReturnValue;
-            functionReturnValue = (BuoyStates)(0xFF & (MyStatus->Buoys[Buoy].BuoyState));
-            return functionReturnValue;
+            return (BuoyStates)(0xFF & (MyStatus->Buoys[Buoy].BuoyState));
         }
 
         public enum AttachStates : int
@@ -170,18 +142,14 @@ namespace ZALNENO
         }
         public unsafe AttachStates Attachments(int Aerator)
         {
-            AttachStates functionReturnValue;
-            functionReturnValue = (AttachStates)((MyStatus->AeratorAmps[Aerator] >> 10) & 0x0F);
-            return functionReturnValue;
+            return (AttachStates)((MyStatus->AeratorAmps[Aerator] >> 10) & 0x0F);
         }
 
         public unsafe DateTime TimeDate
         {
             get
             {
-                DateTime functionReturnValue;
-                functionReturnValue = UTLS.TimeConversion(MyStatus->TimeDate);
-                return functionReturnValue;
+                return UTLS.TimeConversion(MyStatus->TimeDate);
             }
         }
         public unsafe void FillFromArray(byte[] ByteArray, int offset)

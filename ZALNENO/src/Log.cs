@@ -57,21 +57,18 @@ namespace ZALNENO
 
         public static int SizeOf()
         {
-            int SizeOf = ((BlockSize) * 0x0c);
-            return SizeOf;
+            return ((BlockSize) * 0x0c);
         }
 
         public unsafe DateTime ReadTime(Int32 Log)
         {
-            DateTime ReadTime = UTLS.TimeConversion(LogItems[Log].Timestamp);
-            return ReadTime;
+            return UTLS.TimeConversion(LogItems[Log].Timestamp);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Aerator(Int32 Location, Int32 A)
         {
-            bool Aerator = (LogAeratorRead(LogItems[Location], A) != 0);
-            return Aerator;
+            return (LogAeratorRead(LogItems[Location], A) != 0);
         }
 
         /// <summary>
@@ -134,8 +131,7 @@ namespace ZALNENO
 		{
 			get 
 			{
-				Int32 Length = length;
-				return Length;
+				return length;
 			}
 		}
 

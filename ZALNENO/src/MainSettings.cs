@@ -38,8 +38,7 @@ unsafe public class MainSettings : IDisposable
             get
             {
                 // Only the low 10 bits count, so values run 0 to 1023.
-                UInt32 lsCount = (UInt32)((int)(*((int*)MyPtr)) & 0x000003FF);
-                return lsCount;
+                return (UInt32)((int)(*((int*)MyPtr)) & 0x000003FF);
             }
             set
             {
@@ -52,8 +51,7 @@ unsafe public class MainSettings : IDisposable
             {
                 // Shift before masking so Mid comes out in 0 to 1023; for a word 0x00300C05 this
                 // gives 3.
-                uint lsCount = (uint)(((uint)(*((int*)MyPtr)) >> 10) & 0x000003FF);
-                return lsCount;
+                return (uint)(((uint)(*((int*)MyPtr)) >> 10) & 0x000003FF);
             }
             set
             {
@@ -68,8 +66,7 @@ unsafe public class MainSettings : IDisposable
         {
             get
             {
-                uint lsCount = (uint)(((uint)(*((int*)MyPtr)) >> 20) & 0x000003FF);
-                return lsCount;
+                return (uint)(((uint)(*((int*)MyPtr)) >> 20) & 0x000003FF);
             }
             // Setting masks the value to 10 bits first, so 1025 is stored as 1 and the
             // neighbouring fields stay untouched.
@@ -98,8 +95,7 @@ unsafe public class MainSettings : IDisposable
         {
             get
             {
-                uint lsCount = (uint)(*(byte*)(MyPtr));
-                return lsCount;
+                return (uint)(*(byte*)(MyPtr));
 
             }
             // Only the low byte of value is stored; 300 comes back as 44.
@@ -112,8 +108,7 @@ unsafe public class MainSettings : IDisposable
         {
             get
             {
-                uint lsCount = (uint)(*((byte*)MyPtr + 1));
-                return lsCount;
+                return (uint)(*((byte*)MyPtr + 1));
 
             }
             set
@@ -229,8 +224,7 @@ unsafe public class MainSettings : IDisposable
 
     static public int SizeOf()
     {
-        int length = sizeof(MAINSETTINGS);
-        return length;
+        return sizeof(MAINSETTINGS);
     }
     public void FillFromArray(byte[] ByteArray, int offset)
     {

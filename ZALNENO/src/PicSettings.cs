@@ -43,11 +43,7 @@ namespace ZALNENO
 
 		public static int SizeOf()
 		{
-			int result = 0;
-			int NewSize;
-			NewSize = 220;
-			result = NewSize;
-			return result;
+			return 220;
 		}
 
 		/// <summary>

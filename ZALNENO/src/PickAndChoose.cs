@@ -118,8 +118,7 @@ namespace ZALNENO
             public unsafe bool Enabled {
                 [return: MarshalAs(UnmanagedType.U1)]
                 get { 
-                    bool T = (((*(byte*)DaPr) >>7) & 1) != 0;
-                    return T; 
+                    return (((*(byte*)DaPr) >>7) & 1) != 0; 
                 }
                 [param: MarshalAs(UnmanagedType.U1)]
                 set { 
@@ -234,8 +233,7 @@ namespace ZALNENO
         /// </summary>
         public static int SizeOf()
         {
-            int tmp = 72;
-            return (tmp);
+            return 72;
         }
         public unsafe void FillFromArray(Byte[] ByteArray, Int32 offset)
         {

@@ -59,8 +59,7 @@ namespace ZALNENO
 		public int SizeOf()
 		{
 			// Total bytes of the native block, e.g. 10 ponds give 4240.
-			int size = this.TotalLength * 424;
-			return size;
+			return this.TotalLength * 424;
 		}
 
 		public static int SizeOfSingle()
@@ -197,8 +196,7 @@ namespace ZALNENO
 				get
 				{
 					// The name occupies bytes 0 to 15, ahead of Aerator1 at offset 16.
-					string Name = UTLS.ConvertString((sbyte*)PC);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC);
 				}
 				set
 				{
@@ -234,8 +232,7 @@ namespace ZALNENO
 					// in two's complement.
 					StrHex = Convert.ToString(*(int*)((byte*)PC + 240), 16);
 					StrHex = StrHex.ToUpper();
-					string Name = "0x" + StrHex;
-					return Name;
+					return "0x" + StrHex;
 				}
 			}
 
@@ -285,8 +282,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 16);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 16);
 				}
 				set
 				{
@@ -312,8 +308,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 32);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 32);
 				}
 				set
 				{
@@ -339,8 +334,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 48);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 48);
 				}
 				set
 				{
@@ -366,8 +360,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 64);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 64);
 				}
 				set
 				{
@@ -393,8 +386,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 80);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 80);
 				}
 				set
 				{
@@ -420,8 +412,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 96);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 96);
 				}
 				set
 				{
@@ -447,8 +438,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 112);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 112);
 				}
 				set
 				{
@@ -474,8 +464,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 128);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 128);
 				}
 				set
 				{
@@ -501,8 +490,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 144);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 144);
 				}
 				set
 				{
@@ -528,8 +516,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 160);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 160);
 				}
 				set
 				{
@@ -555,8 +542,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 176);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 176);
 				}
 				set
 				{
@@ -582,8 +568,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 192);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 192);
 				}
 				set
 				{
@@ -609,8 +594,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 208);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 208);
 				}
 				set
 				{
@@ -622,8 +606,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					string Name = UTLS.ConvertString((sbyte*)PC + 224);
-					return Name;
+					return UTLS.ConvertString((sbyte*)PC + 224);
 				}
 				set
 				{
@@ -707,8 +690,7 @@ namespace ZALNENO
 			public unsafe int get_ReAlarmPoint(int value)
 			{
 				// Ints at 260 and 264. Index 0 or 1 is expected, since 268 holds TelephoneCode.
-				int AlarmPoint = *(int*)((byte*)PC + 260 + value * 4);
-				return AlarmPoint;
+				return *(int*)((byte*)PC + 260 + value * 4);
 			}
 
 			public unsafe void set_ReAlarmPoint(int value, int AlarmPoint)
@@ -720,8 +702,7 @@ namespace ZALNENO
 			{ 
 				get
 				{
-					int AlarmPoint = *(int*)((byte*)PC + 268);
-					return AlarmPoint;
+					return *(int*)((byte*)PC + 268);
 				}
 				set
 				{
@@ -733,8 +714,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					int PondID = *(int*)((byte*)PC + 240);
-					return PondID;
+					return *(int*)((byte*)PC + 240);
 				}
 				set
 				{
@@ -774,8 +754,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					int DoLowAlarm = *(int*)((byte*)PC + 244);
-					return DoLowAlarm;
+					return *(int*)((byte*)PC + 244);
 				}
 				set
 				{
@@ -787,8 +766,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					int DoLowAlarm = *(int*)((byte*)PC + 252);
-					return DoLowAlarm;
+					return *(int*)((byte*)PC + 252);
 				}
 				set
 				{
@@ -801,8 +779,7 @@ namespace ZALNENO
 			{
 				// Index 0 maps to byte 309, i.e. EA1. Index 11 maps to byte 320, EA12. Higher
 				// indexes reach the SMS and logging flags.
-				bool Enabled = *((byte*)PC + 309 + Aerator) != 0;
-				return Enabled;
+				return *((byte*)PC + 309 + Aerator) != 0;
 			}
 
 			public unsafe void set_EnabledAerators(int Aerator, [MarshalAs(UnmanagedType.U1)] bool value)
@@ -814,8 +791,7 @@ namespace ZALNENO
 			{
 				// Index 0 is offset 16, matching Aerator1, and index 11 is offset 192, matching
 				// Aerator12. Each name slot is 16 bytes, and index 12 would land on Buoy1.
-				string Name = UTLS.ConvertString((sbyte*)PC + 16 + Aerator * 16);
-				return Name;
+				return UTLS.ConvertString((sbyte*)PC + 16 + Aerator * 16);
 			}
 
 			public unsafe void set_AeratorName(int Aerator, string value)
@@ -827,8 +803,7 @@ namespace ZALNENO
 			{
 				// Index 0 is Buoy1 at 208 and index 1 is Buoy2 at 224. Index 2 would reach PondID
 				// at 240.
-				string BuoyName = UTLS.ConvertString((sbyte*)PC + Buoy * 16 + 208);
-				return BuoyName;
+				return UTLS.ConvertString((sbyte*)PC + Buoy * 16 + 208);
 			}
 
 			public unsafe void set_BuoyName(int Buoy, string value)
@@ -840,8 +815,7 @@ namespace ZALNENO
 			{
 				// Slots start at 326 and are 16 bytes each, so indexes 0 to 5 fit before LogToCSV
 				// at byte 422. Index 6 would overlap it.
-				string TimerName = UTLS.ConvertString((sbyte*)PC + Timer * 16 + 326);
-				return TimerName;
+				return UTLS.ConvertString((sbyte*)PC + Timer * 16 + 326);
 			}
 
 			public unsafe void set_TimerNickName(int Timer, string value)
@@ -867,8 +841,7 @@ namespace ZALNENO
 			{
 				// Four ints at 272 to 287, indexes 0 to 3. Index 4 reaches the NorvizoHigh ints at
 				// 288.
-				int NorvizoLow = *(int*)((byte*)PC + 272 + Aerator * 4);
-				return NorvizoLow;
+				return *(int*)((byte*)PC + 272 + Aerator * 4);
 			}
 
 			public unsafe void set_NorvizoLow(int Aerator, int value)
@@ -883,8 +856,7 @@ namespace ZALNENO
 				{
 					// Four ints at 288 to 303, indexes 0 to 3. Index 4 reaches the flag bytes
 					// starting at 304.
-					int NorvizoHigh = *(int*)((byte*)PC + 288 + Aerator * 4);
-					return NorvizoHigh;
+					return *(int*)((byte*)PC + 288 + Aerator * 4);
 				}
 				set
 				{

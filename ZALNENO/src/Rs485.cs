@@ -426,8 +426,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe DateTime TimeDate()
 		{
-			DateTime T = UTLS.TimeConversion(*DT);
-			return T;
+			return UTLS.TimeConversion(*DT);
 		}
 		
 		/// <summary>
@@ -661,8 +660,7 @@ namespace ZALNENO
 		/// </summary>
 		public System.Enum ButtonColor(int Aerator)
 		{
-			System.Enum color = buttonColor[Aerator];
-			return color;
+			return buttonColor[Aerator];
 		}
 		/// <summary>
 		/// ErrorStatus
@@ -673,8 +671,7 @@ namespace ZALNENO
 			{
 				// The error code is the high nibble of byte 0, giving 0 to 15. Values above 12
 				// have no ESTATE name.
-				ESTATE Ret = (ESTATE)(byte)((*(byte*)Status >> 4) & 0x0f);
-				return Ret;
+				return (ESTATE)(byte)((*(byte*)Status >> 4) & 0x0f);
 			}
 		}
 		/// <summary>
@@ -714,8 +711,7 @@ namespace ZALNENO
 			get
 			{
 				// Bytes 2 and 3, most significant byte first.
-				int Ret = EndianSwap((byte*)Status + 2);
-				return Ret;
+				return EndianSwap((byte*)Status + 2);
 			}
 		}
 
@@ -727,8 +723,7 @@ namespace ZALNENO
 			get
 			{
 				// Bytes 4 and 5, most significant byte first.
-				int Ret = EndianSwap((byte*)Status + 4);
-				return Ret;
+				return EndianSwap((byte*)Status + 4);
 			}
 		}
 
@@ -739,8 +734,7 @@ namespace ZALNENO
 		{
 			get
 			{
-				int Ret = *((byte*)Status + 6);
-				return Ret;
+				return *((byte*)Status + 6);
 			}
 		}
 		
@@ -751,8 +745,7 @@ namespace ZALNENO
 		{
 			get
 			{
-				int Ret = *((byte*)Status + 7);
-				return Ret;
+				return *((byte*)Status + 7);
 			}
 		}
 		/// <summary>

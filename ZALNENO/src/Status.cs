@@ -23,15 +23,11 @@ namespace ZALNENO
         }
         public unsafe ushort DO(int Buoy)
         {
-            ushort functionReturnValue;
-            functionReturnValue = MyStatus->DO[Buoy];
-            return functionReturnValue;
+            return MyStatus->DO[Buoy];
         }
         public unsafe ushort WT(int Buoy)
         {
-            ushort functionReturnValue;
-            functionReturnValue = MyStatus->WaterTemp[Buoy];
-            return functionReturnValue;
+            return MyStatus->WaterTemp[Buoy];
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool AeratorRunning(int Aerator)
@@ -46,21 +42,15 @@ namespace ZALNENO
         }
         public unsafe int AeratorAmps(int Aerator)
         {
-            int functionReturnValue;
-            functionReturnValue = MyStatus->AeratorAmps[Aerator];
-            return functionReturnValue;
+            return MyStatus->AeratorAmps[Aerator];
         }
         public unsafe int TestAmps(int Buoy)
         {
-            int functionReturnValue;
-            functionReturnValue = MyStatus->TestAmps[Buoy] * 2;
-            return functionReturnValue;
+            return MyStatus->TestAmps[Buoy] * 2;
         }
         public unsafe int CalAmps(int Buoy)
         {
-            int functionReturnValue;
-            functionReturnValue = MyStatus->CalAmps[Buoy] * 2;
-            return functionReturnValue;
+            return MyStatus->CalAmps[Buoy] * 2;
         }
         public unsafe string Version()
         {
@@ -132,9 +122,7 @@ namespace ZALNENO
         }
         public unsafe BuoyStates BuoyState(int Buoy)
         {
-            BuoyStates functionReturnValue;
-            functionReturnValue = (BuoyStates)MyStatus->BuoyState[Buoy];
-            return functionReturnValue;
+            return (BuoyStates)MyStatus->BuoyState[Buoy];
         }
         public enum RemoteStates : int
         {
@@ -173,9 +161,7 @@ namespace ZALNENO
         {
             get
             {
-                DateTime functionReturnValue;
-                functionReturnValue = UTLS.TimeConversion(MyStatus->TimeDate);
-                return functionReturnValue;
+                return UTLS.TimeConversion(MyStatus->TimeDate);
             }
         }
         public unsafe void FillFromArray(byte[] ByteArray, int offset)

@@ -72,8 +72,7 @@ namespace ZALNENO
         /// </summary>
 		public static Int32 SizeOf()
 		{
-			Int32 SizeOf = (0x20 * BlockSize);
-			return SizeOf;
+			return (0x20 * BlockSize);
 		}
 
         /// <summary>
@@ -95,8 +94,7 @@ namespace ZALNENO
         /// </summary>
         public unsafe System.DateTime ReadTime(Int32 Location)
         {
-            System.DateTime ReadTime = UTLS.TimeConversion(*(DATETIME*)((byte*)LogItems + Location * 32));
-            return ReadTime;
+            return UTLS.TimeConversion(*(DATETIME*)((byte*)LogItems + Location * 32));
         }
 
         /// <summary>

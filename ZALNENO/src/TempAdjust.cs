@@ -68,11 +68,7 @@ namespace ZALNENO
 
 		public static int SizeOf()
 		{
-			int result = 0;
-			int NewSize;
-			NewSize = 8;
-			result = NewSize;
-			return result;
+			return 8;
 		}
 
 		/// <summary>
@@ -142,9 +138,7 @@ namespace ZALNENO
 			{
 				get
 				{
-					ushort result = 0;
-					result = *((ushort*)MyPtr);
-					return result;
+					return *((ushort*)MyPtr);
 				}
 				set
 				{

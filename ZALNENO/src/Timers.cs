@@ -41,8 +41,7 @@ unsafe public class Timers	: IDisposable
         {
             get
             {
-                Int16 lsCount = (Int16)((*((Int16*)MyPtr)));
-                return lsCount;
+                return (Int16)((*((Int16*)MyPtr)));
             }
             set
             {
@@ -53,8 +52,7 @@ unsafe public class Timers	: IDisposable
         {
             get
             {
-                Int16 lsCount = (Int16)((*((Int16*)((IntPtr)MyPtr + 2))));
-                return lsCount;
+                return (Int16)((*((Int16*)((IntPtr)MyPtr + 2))));
             }
             set
             {
@@ -134,8 +132,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Single1(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (0)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (0)))) != 0);
     }
 
     public void Single2(int Aerator, [MarshalAs(UnmanagedType.U1)] bool v)
@@ -152,8 +149,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Single2(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (1)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (1)))) != 0);
     }
 
     public void Daily1(int Aerator, [MarshalAs(UnmanagedType.U1)] bool v)
@@ -170,8 +166,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Daily1(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (2)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (2)))) != 0);
     }
 
 
@@ -189,8 +184,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Daily2(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (3)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (3)))) != 0);
     }
 
     public void Multi1(int Aerator, [MarshalAs(UnmanagedType.U1)] bool v)
@@ -207,8 +201,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Multi1(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (4)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (4)))) != 0);
     }
     public void Multi2(int Aerator, [MarshalAs(UnmanagedType.U1)] bool v)
     {
@@ -224,8 +217,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Multi2(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (5)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (5)))) != 0);
     }
     public void Emer1(int Aerator, [MarshalAs(UnmanagedType.U1)] bool v)
     {
@@ -241,8 +233,7 @@ unsafe public class Timers	: IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool Emer1(int Aerator)
     {
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (6)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (6)))) != 0);
     }
 
     /// <summary>
@@ -264,8 +255,7 @@ unsafe public class Timers	: IDisposable
     {
         // Reading through sbyte still works because the byte widens to int with bit 7 kept in
         // place.
-        bool r = (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (7)))) != 0);
-        return r;
+        return (((*((sbyte*)((IntPtr)TMR + 96 + Aerator)) & (1 << (7)))) != 0);
     }
     #endregion
 
@@ -322,8 +312,7 @@ unsafe public class Timers	: IDisposable
 
     static public int SizeOf()
     {
-        int length = sizeof(TIMERS);
-        return length;
+        return sizeof(TIMERS);
     }
     public void FillFromArray(byte[] ByteArray, int offset)
     {

@@ -123,8 +123,7 @@ namespace ZALNENO
                 else
                     break;
             }
-            string Returning = Working;
-            return Returning;
+            return Working;
         }
 
         /// <summary>
@@ -188,8 +187,7 @@ namespace ZALNENO
 
             long Value2 = M / 15 + (H * 4);
             long Value3 = Days * 96 + Value2;
-            int Returning = (int)Value3;
-            return Returning;
+            return (int)Value3;
         }
         /// <summary>
         /// Counts slots back from the current one, wrapping around the 3072-slot ring. It steps
@@ -251,8 +249,7 @@ namespace ZALNENO
 
             long Value2 = M / 20 + (H * 3);
             long Value3 = Days * 72 + Value2;
-            int Returning = (int)Value3;
-            return Returning;
+            return (int)Value3;
         }
         /// <summary>
         /// Same as the 15-minute version, but uses a 2304-slot ring and 20-minute steps.

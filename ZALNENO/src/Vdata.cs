@@ -18,26 +18,22 @@ unsafe public class Vdata	: IDisposable
     /// </summary>
     public UInt16 Amps(int Aerator)
     {
-        UInt16 r = *((UInt16*)((IntPtr)VD + 2 + Aerator * 2));
-        return r;
+        return *((UInt16*)((IntPtr)VD + 2 + Aerator * 2));
     }
     public UInt16 BuoyTestAmp(int Buoy)
     {
-        UInt16 r = *((UInt16*)((IntPtr)VD + 26 + Buoy * 2));
-        return r;
+        return *((UInt16*)((IntPtr)VD + 26 + Buoy * 2));
     }
     /// <summary>
     /// Calibration readings for the two buoys sit at 30 and 32, the battery at 34.
     /// </summary>
     public UInt16 BouyCalAmp(int Buoy)
     {
-        UInt16 r = *((UInt16*)((IntPtr)VD + 30 + Buoy * 2));
-        return r;
+        return *((UInt16*)((IntPtr)VD + 30 + Buoy * 2));
     }
     public UInt16 Battery()
     {
-        UInt16 r = *((UInt16*)((IntPtr)VD + 34));
-        return r;
+        return *((UInt16*)((IntPtr)VD + 34));
     }
     /// <summary>
     /// Blow currents follow the same pattern from byte 36, then the test pair at 60 and the
@@ -61,8 +57,7 @@ unsafe public class Vdata	: IDisposable
     //Other
     static public int SizeOf()
     {
-        int length = sizeof(VDATA);
-        return length;
+        return sizeof(VDATA);
     }
 	#region New
 	/// <summary>
