@@ -15,9 +15,7 @@ namespace ZALNENO
 			: base()
 		{
 			IsReady = false;
-			_File* fPtr;
-			fPtr = (_File*)Module1.@new(467732);
-			EncryptedFile = fPtr;
+			EncryptedFile = (_File*)Module1.@new(467732);
 			FillFromArray(ByteArray);
 			// Reached only if FillFromArray did not throw, so FileIsLoaded stays false after a bad
 			// length.
@@ -27,9 +25,7 @@ namespace ZALNENO
 		public unsafe BootLoad()
 			: base()
 		{
-			_File* fPtr;
-			fPtr = (_File*)Module1.@new(467732);
-			EncryptedFile = fPtr;
+			EncryptedFile = (_File*)Module1.@new(467732);
 			IsReady = false;
 		}
 

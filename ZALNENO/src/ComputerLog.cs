@@ -19,11 +19,9 @@ namespace ZALNENO		//Computer Amps Log
 		public unsafe ComputerLog()
 			: base()
 		{
-			COMP_AMP_LOG* ptr;
 			// The block is freed only through Dispose. Every _LogView keeps a raw pointer into it,
 			// so no view may be used after Dispose.
-			ptr = (COMP_AMP_LOG*)@new(48 * 3072);
-			Ptr = ptr;
+			Ptr = (COMP_AMP_LOG*)@new(48 * 3072);
 			int i;
 			Log = new _LogView[3072];
 			LogOrd = new _LogView[3072];

@@ -117,8 +117,8 @@ public class Limits : IDisposable
         // throws and IsFilled is not changed.
         if (ByteArray.Length != offset + 34)
             throw new Exception("Length must be " + (uint)34);
-        IntPtr MtPtr = new IntPtr(LS);
-        Marshal.Copy(ByteArray, offset, MtPtr, 34);
+        IntPtr myPtr = new IntPtr(LS);
+        Marshal.Copy(ByteArray, offset, myPtr, 34);
         // Set only after the copy has completed.
         IsFilled = true;
     }
@@ -128,8 +128,8 @@ public class Limits : IDisposable
         byte[] ByteArray = null;
         ByteArray = new byte[34];
 
-        IntPtr MtPtr = new IntPtr(LS);
-        Marshal.Copy(MtPtr, ByteArray, 0, 34);
+        IntPtr myPtr = new IntPtr(LS);
+        Marshal.Copy(myPtr, ByteArray, 0, 34);
         return ByteArray;
     }
     #endregion

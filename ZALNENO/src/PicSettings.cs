@@ -15,18 +15,14 @@ namespace ZALNENO
 		public unsafe PicSettings(byte[] ByteArray, int offset)
 			: base()
 		{
-			LocalSettings* lPtr;
-			lPtr = (LocalSettings*)@new(220);
-			LS = lPtr;
+			LS = (LocalSettings*)@new(220);
 			FillFromArray(ByteArray, offset);
 		}
 
 		public unsafe PicSettings()
 			: base()
 		{
-			LocalSettings* lPtr;
-			lPtr = (LocalSettings*)@new(220);
-			LS = lPtr;
+			LS = (LocalSettings*)@new(220);
 			memset(LS, 0, 220);
 		}
 

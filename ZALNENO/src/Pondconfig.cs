@@ -19,21 +19,19 @@ namespace ZALNENO
 		public unsafe PondConfig(int TotalPonds)
 		{
 			int index;
-			int uxsize = (int)((uint)TotalPonds);
 			int byteCount;
 			// The cap keeps TotalPonds * 424 within the unsigned range the allocator takes:
 			// 10129639 * 424 = 4294966936. A larger count, or a negative one (which becomes huge
 			// once cast to uint), passes -1, read as 0xFFFFFFFF, to the allocator instead.
-			if ((uint)uxsize <= 10129639u)
+			if ((uint)TotalPonds <= 10129639u)
 			{
-				byteCount = uxsize * 424;
+				byteCount = TotalPonds * 424;
 			}
 			else
 			{
 				byteCount = -1;
 			}
-			void* memory = Module1.@new((uint)byteCount);
-			this.MyPondConfig = (_PondConfig*)memory;
+			this.MyPondConfig = (_PondConfig*)Module1.@new((uint)byteCount);
 			this.Pond = new PondConfig._Access[TotalPonds];
 			this.TotalLength = TotalPonds;
 			for (index = 0; index < TotalPonds; index++)

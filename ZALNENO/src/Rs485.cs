@@ -754,12 +754,9 @@ namespace ZALNENO
 		/// </summary>
 		private unsafe int EndianSwap(byte *Value)
 		{
-			int Ret = 0;
-			ushort tret;
-			tret = (ushort)(*Value << (byte)8);
-			tret += *(Value + 1);
-			Ret = (int)tret;
-			return Ret;
+			ushort swapped = (ushort)(*Value << 8);
+			swapped += *(Value + 1);
+			return swapped;
 		}
 
 		#region IDisposable Members

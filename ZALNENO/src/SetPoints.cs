@@ -82,8 +82,8 @@ public class SetPoints : IDisposable
     {
         if (ByteArray.Length != offset + 176)
             throw new Exception("Length must be " + (uint)176);
-        IntPtr MtPtr = new IntPtr(MySetPoints);
-        Marshal.Copy(ByteArray, offset, MtPtr, 176);
+        IntPtr myPtr = new IntPtr(MySetPoints);
+        Marshal.Copy(ByteArray, offset, myPtr, 176);
     }
 
     /// <summary>
@@ -94,8 +94,8 @@ public class SetPoints : IDisposable
         byte[] ByteArray = null;
         ByteArray = new byte[176];
         
-        IntPtr MtPtr = new IntPtr(MySetPoints);
-        Marshal.Copy(MtPtr, ByteArray, 0, 176);
+        IntPtr myPtr = new IntPtr(MySetPoints);
+        Marshal.Copy(myPtr, ByteArray, 0, 176);
         return ByteArray;
     }
     #endregion

@@ -17,9 +17,7 @@ namespace ZALNENO
 		public unsafe TempAdjust(byte[] ByteArray, int offset)
 			: base()
 		{
-			TempAdjustment* TaPtr;
-			TaPtr = (TempAdjustment*)@new(8);
-			TA = TaPtr;
+			TA = (TempAdjustment*)@new(8);
 			int i;
 
 			Temp = new _Item[2];
@@ -38,9 +36,7 @@ namespace ZALNENO
 		public unsafe TempAdjust()
 			: base()
 		{
-			TempAdjustment* TaPtr;
-			TaPtr = (TempAdjustment*)@new(8);
-			TA = TaPtr;
+			TA = (TempAdjustment*)@new(8);
 			int i;
 
 			Temp = new _Item[2];

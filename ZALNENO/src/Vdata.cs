@@ -66,15 +66,13 @@ unsafe public class Vdata	: IDisposable
 	public Vdata(byte[] ByteArray,int offset)
 	{
 		//Define structures
-        VDATA* tmpVD = (VDATA*)Module1.@new((uint)sizeof(VDATA));
-        VD = tmpVD;
+        VD = (VDATA*)Module1.@new((uint)sizeof(VDATA));
 		FillFromArray(ByteArray, offset);
 	}
 	
 	public Vdata()
 	{
-        VDATA* tmpVD = (VDATA*)Module1.@new((uint)sizeof(VDATA));
-        VD = tmpVD;
+        VD = (VDATA*)Module1.@new((uint)sizeof(VDATA));
 		
 	
 	}

@@ -52,16 +52,13 @@ namespace ZALNENO
         public unsafe _Descriptor(int qty)
         {
             // allocate native buffers
-            _BitPtr* v = (_BitPtr*)Module1.@new(1024u);
             // 1024 bytes hold 256 int descriptors. The layout uses 192 bits, so a new field of
             // more than 64 bits would write past the buffer.
-            Ptr = v;
-            int* t = (int*)Module1.@new(1024u);
+            Ptr = (_BitPtr*)Module1.@new(1024u);
             // 256 int slots, so every Names value passed to MyStruct must be below 256. The 8-bit
             // name field in each descriptor sets the same limit.
-            Index = t;
-            int* a = (int*)Module1.@new(1024u);
-            LengthIndex = a;
+            Index = (int*)Module1.@new(1024u);
+            LengthIndex = (int*)Module1.@new(1024u);
 
             // Registration order below fixes every bit position. Inserting, removing or resizing
             // one entry moves every later field and changes what Loc returns for it.
