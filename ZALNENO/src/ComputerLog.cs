@@ -806,10 +806,7 @@ namespace ZALNENO		//Computer Amps Log
 				[param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				set
 				{
-					bool GTemp;
-
-					GTemp = true;
-					*((sbyte*)((IntPtr)UpPtr + 44)) = (sbyte)((*((sbyte*)((IntPtr)UpPtr + 44))) & (254) | (value & GTemp ? 1 : (byte)0));
+					*((sbyte*)((IntPtr)UpPtr + 44)) = (sbyte)((*((sbyte*)((IntPtr)UpPtr + 44))) & (254) | (value ? 1 : (byte)0));
 				}
 			}
 

@@ -437,19 +437,12 @@ namespace ZALNENO
 			// Layout of the first int, from low bit up: seconds 0–5, minutes 6–11, hour 12–16, day
 			// 17–21, month 22–25, and years after 2000 in 26–31. For example, 2015-03-07 14:30:45
 			// becomes 15<<26 | 3<<22 | 7<<17 | 14<<12 | 30<<6 | 45.
-			int yr = dt.Year;
-			int dy = dt.Day;
-			int wh = dt.Hour;
-			int wi = dt.Minute;
-			int mn = dt.Month;
-			int ss = dt.Second;
-
-			*(int*)DT = (*(int*)DT & ~(31 << 17)) | ((dy & 31) << 17);
-			*(int*)DT = (*(int*)DT & ~(31 << 12)) | ((wh & 31) << 12);
-			*(int*)DT = (*(int*)DT & ~(63 << 6)) | ((wi & 63) << 6);
-			*(int*)DT = (*(int*)DT & ~(15 << 22)) | ((mn & 15) << 22);
-			*(int*)DT = (*(int*)DT & ~63) | (ss & 63);
-			*(int*)DT = (*(int*)DT & ~(63 << 26)) | (((yr - 2000) & 63) << 26);
+			*(int*)DT = (*(int*)DT & ~(31 << 17)) | ((dt.Day & 31) << 17);
+			*(int*)DT = (*(int*)DT & ~(31 << 12)) | ((dt.Hour & 31) << 12);
+			*(int*)DT = (*(int*)DT & ~(63 << 6)) | ((dt.Minute & 63) << 6);
+			*(int*)DT = (*(int*)DT & ~(15 << 22)) | ((dt.Month & 15) << 22);
+			*(int*)DT = (*(int*)DT & ~63) | (dt.Second & 63);
+			*(int*)DT = (*(int*)DT & ~(63 << 26)) | (((dt.Year - 2000) & 63) << 26);
 		}
 		
 		/// <summary>
