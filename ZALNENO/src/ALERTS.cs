@@ -89,8 +89,7 @@ namespace ZALNENO
         /// </summary>
         public unsafe Byte[] ArrayFromStruct()
         {
-            byte[] ByteArray = null;
-            ByteArray = new byte[8];
+            byte[] ByteArray = new byte[8];
             byte[] ArrayFromStruct;
             System.IntPtr ptr_Alerts = (IntPtr)Alerts;
             System.Runtime.InteropServices.Marshal.Copy(ptr_Alerts, ByteArray, 0, 8);

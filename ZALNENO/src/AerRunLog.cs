@@ -254,8 +254,7 @@ namespace ZALNENO
             {
                 get
                 {
-                    byte[] ByteArray = null;
-                    ByteArray = new byte[0x88];
+                    byte[] ByteArray = new byte[0x88];
                     byte[] CopyOut;
                     System.IntPtr ptr_LogItem = (IntPtr)(LogItem);
                     System.Runtime.InteropServices.Marshal.Copy(ptr_LogItem, ByteArray, 0, 0x88);

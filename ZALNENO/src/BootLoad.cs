@@ -71,8 +71,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] StartPageBuild(int Page)
 		{
-			byte[] result = null;
-			result = new byte[88];
+			byte[] result = new byte[88];
 
 			//Command
 			System.Text.Encoding.UTF8.GetBytes("BootF--\r").CopyTo(result, 0);
@@ -91,8 +90,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] StartChainedPageBuild(int Page)
 		{
-			byte[] result = null;
-			result = new byte[88];
+			byte[] result = new byte[88];
 
 			//Command
 			System.Text.Encoding.UTF8.GetBytes("BootFL-\r").CopyTo(result, 0);
@@ -112,8 +110,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] BuildFlash(int Page, int Frame)
 		{
-			byte[] result = null;
-			result = new byte[256];
+			byte[] result = new byte[256];
 
 			//Copy
 			IntPtr SendPtr = ((IntPtr)EncryptedFile)
@@ -131,8 +128,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] Set_IV_Command()
 		{
-			byte[] result = null;
-			result = new byte[28];
+			byte[] result = new byte[28];
 
 			//Command
 			System.Text.Encoding.UTF8.GetBytes("BootI--\r").CopyTo(result, 0);

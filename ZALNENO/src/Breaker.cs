@@ -216,8 +216,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] Ret = null;
-			Ret = new byte[SizeOf()];
+			byte[] Ret = new byte[SizeOf()];
 			IntPtr ptr = new IntPtr(BR);
 			System.Runtime.InteropServices.Marshal.Copy(ptr, Ret, 0, SizeOf());	
 			return Ret;

@@ -52,8 +52,7 @@ namespace ZALNENO
         /// </summary>
         public byte[] CopyOut{
             get{
-                byte[] output = null;
-                output = new byte[256];
+                byte[] output = new byte[256];
                 IntPtr ptr = new IntPtr(BRL);
                 Marshal.Copy(ptr, output, 0, 256);
                 return (output);

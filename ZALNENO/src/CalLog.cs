@@ -132,8 +132,7 @@ namespace ZALNENO
         {
             get
             {
-                byte[] ByteArray = null;
-                ByteArray = new byte[length * 0x0C];
+                byte[] ByteArray = new byte[length * 0x0C];
                 byte[] CopyOut;
                 System.IntPtr ptr_LogItems = (IntPtr)((LogItems));
                 System.Runtime.InteropServices.Marshal.Copy(ptr_LogItems, ByteArray, 0, (length * 0x0C));

@@ -73,8 +73,7 @@ namespace ZALNENO		//Computer Amps Log
 			i = 0;
 			while (i < 3072)
 			{
-				int s;
-				s = l - i;
+				int s = l - i;
 				// Wraps past slot 0 to the end of the ring. For example, l = 5 and i = 7 give s =
 				// -2 + 3072 = 3070.
 				if (s < 0) s += 3072;
@@ -125,8 +124,7 @@ namespace ZALNENO		//Computer Amps Log
 			// Wraps modulo 2304, not 3072, so slots above 2303 are never in this order.
 			while (i < 2304)
 			{
-				int s;
-				s = l - i;
+				int s = l - i;
 				if (s < 0) s += 2304;
 				                               // set ls to offset pointer by s * size of each slot
 				LogOrd[i] = new _LogView((COMP_AMP_LOG*)(((IntPtr)Ptr) + (s * 48)), s);
@@ -171,8 +169,7 @@ namespace ZALNENO		//Computer Amps Log
 
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] result = null;
-			result = new byte[ThisLength * 48];
+			byte[] result = new byte[ThisLength * 48];
 			IntPtr SendPtr = new IntPtr(Ptr);
 			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, ThisLength * 48);
 			return result;
@@ -352,8 +349,7 @@ namespace ZALNENO		//Computer Amps Log
 				get
 				{
 					string result = null;
-					DateTime d;
-					d = TimeConversion(*(DATETIME*)Ptr);
+					DateTime d = TimeConversion(*(DATETIME*)Ptr);
 					result = d.ToShortDateString();
 					return result;
 				}
@@ -364,8 +360,7 @@ namespace ZALNENO		//Computer Amps Log
 				get
 				{
 					string result = null;
-					DateTime d;
-					d = TimeConversion(*(DATETIME*)Ptr);
+					DateTime d = TimeConversion(*(DATETIME*)Ptr);
 					result = d.ToShortTimeString();
 					return result;
 				}
@@ -524,8 +519,7 @@ namespace ZALNENO		//Computer Amps Log
 				get
 				{
 					string result = null;
-					DateTime d;
-					d = TimeConversion(*(DATETIME*)Ptr);
+					DateTime d = TimeConversion(*(DATETIME*)Ptr);
 					result = d.ToShortDateString();
 					return result;
 				}
@@ -536,8 +530,7 @@ namespace ZALNENO		//Computer Amps Log
 				get
 				{
 					string result = null;
-					DateTime d;
-					d = TimeConversion(*(DATETIME*)Ptr);
+					DateTime d = TimeConversion(*(DATETIME*)Ptr);
 					result = d.ToShortTimeString();
 					return result;
 				}
@@ -571,8 +564,7 @@ namespace ZALNENO		//Computer Amps Log
 				get
 				{
 					string result = null;
-					float ValueTemp;
-					ValueTemp = *((ushort*)((IntPtr)Ptr + 40));
+					float ValueTemp = *((ushort*)((IntPtr)Ptr + 40));
 					if (((*(byte*)((IntPtr)Ptr + 44)) & 1) == 0)
 					{
 						// The conversion is done in tenths, so the +32 offset becomes +320. For
@@ -606,8 +598,7 @@ namespace ZALNENO		//Computer Amps Log
 				get
 				{
 					string result = null;
-					float ValueTemp;
-					ValueTemp = *((ushort*)((IntPtr)Ptr + 42));
+					float ValueTemp = *((ushort*)((IntPtr)Ptr + 42));
 					if (((*(byte*)((IntPtr)Ptr + 44)) & 1) == 0)
 					{
 						ValueTemp = (float)((((double)ValueTemp) * 9 / 5) + 320);
@@ -837,8 +828,7 @@ namespace ZALNENO		//Computer Amps Log
 					// changes nothing.
 					if (!value)
 					{
-						DateTime d;
-						d = DateTime.Now;
+						DateTime d = DateTime.Now;
 						TimeConversion(d.AddDays(-32), (DATETIME*)UpPtr);
 					}
 				}
@@ -867,8 +857,7 @@ namespace ZALNENO		//Computer Amps Log
 				{
 					if (!value)
 					{
-						DateTime d;
-						d = DateTime.Now;
+						DateTime d = DateTime.Now;
 						TimeConversion(d.AddDays(-32), (DATETIME*)UpPtr);
 					}
 				}
@@ -897,8 +886,7 @@ namespace ZALNENO		//Computer Amps Log
 			{
 				get
 				{
-					byte[] result = null;
-					result = new byte[48];
+					byte[] result = new byte[48];
 					IntPtr SendPtr = new IntPtr(UpPtr);
 					System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 48);
 					return result;

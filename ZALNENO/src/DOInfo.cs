@@ -140,8 +140,7 @@ unsafe public class DOInfo	: IDisposable
     }
     public byte[] ArrayFromStruct()
     {
-	    byte[] bits = null;
-        bits = new byte[32];
+	    byte[] bits = new byte[32];
 	    IntPtr myPtr = (IntPtr)DOS;
     	System.Runtime.InteropServices.Marshal.Copy(myPtr, bits, 0, 32);
         return bits;

@@ -125,8 +125,7 @@ public class Limits : IDisposable
 
     public unsafe byte[] ArrayFromStruct()
     {
-        byte[] ByteArray = null;
-        ByteArray = new byte[34];
+        byte[] ByteArray = new byte[34];
 
         IntPtr myPtr = new IntPtr(LS);
         Marshal.Copy(myPtr, ByteArray, 0, 34);

@@ -237,8 +237,7 @@ unsafe public class MainSettings : IDisposable
     }
     public byte[] ArrayFromStruct()
     {
-        byte[] bits = null;
-        bits = new byte[sizeof(MAINSETTINGS)];
+        byte[] bits = new byte[sizeof(MAINSETTINGS)];
         IntPtr myPtr = (IntPtr)MS;
         System.Runtime.InteropServices.Marshal.Copy(myPtr, bits, 0, sizeof(MAINSETTINGS));
         return bits;

@@ -61,8 +61,7 @@ namespace ZALNENO
 
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] result = null;
-			result = new byte[220];
+			byte[] result = new byte[220];
 			IntPtr SendPtr = new IntPtr(LS);
 			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 220);
 			return result;

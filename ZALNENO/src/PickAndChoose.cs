@@ -251,8 +251,7 @@ namespace ZALNENO
         public unsafe Byte[] ArrayFromStruct()
         {
 
-            Byte[] output = null;
-            output = new byte[72];
+            Byte[] output = new byte[72];
 
             IntPtr ptr = new IntPtr(PACS);
             Marshal.Copy(ptr, output, 0, 72);

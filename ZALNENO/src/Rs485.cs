@@ -132,8 +132,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] Ret = null;
-			Ret = new byte[SizeOf()];
+			byte[] Ret = new byte[SizeOf()];
 			IntPtr ptr = new IntPtr(kwh);
 			System.Runtime.InteropServices.Marshal.Copy(ptr, Ret, 0, SizeOf());	
 			return Ret;
@@ -215,8 +214,7 @@ namespace ZALNENO
 		public byte[] ToArray()
 		{
 			// Two-byte command: the mode code, then 1 for on or 0 for off.
-			byte[] Ret = null;
-			Ret = new byte[2];
+			byte[] Ret = new byte[2];
 			Ret[0] = (byte)SetType;
 			Ret[1] = (byte)SetState;
 			return Ret;
@@ -317,8 +315,7 @@ namespace ZALNENO
 		public byte[] ToArray()
 		{
 			// Two-byte command: the buoy id, truncated to one byte, then the test state 0 to 3.
-			byte[] Ret = null;
-			Ret = new byte[2];
+			byte[] Ret = new byte[2];
 			Ret[0] = (byte)Buoy;
 			Ret[1] = (byte)SetState;
 			return Ret;
@@ -462,8 +459,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] Ret = null;
-			Ret = new byte[SizeOf()];
+			byte[] Ret = new byte[SizeOf()];
 			IntPtr ptr = new IntPtr(DT);
 			System.Runtime.InteropServices.Marshal.Copy(ptr, Ret, 0, SizeOf());	
 			return Ret;
@@ -634,8 +630,7 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] Ret = null;
-			Ret = new byte[SizeOf()];
+			byte[] Ret = new byte[SizeOf()];
 			IntPtr ptr = new IntPtr(Status);
 			System.Runtime.InteropServices.Marshal.Copy(ptr, Ret, 0, SizeOf());	
 			return Ret;

@@ -91,8 +91,7 @@ public class SetPoints : IDisposable
     /// </summary>
     public unsafe byte[]ArrayFromStruct()
     {
-        byte[] ByteArray = null;
-        ByteArray = new byte[176];
+        byte[] ByteArray = new byte[176];
         
         IntPtr myPtr = new IntPtr(MySetPoints);
         Marshal.Copy(myPtr, ByteArray, 0, 176);

@@ -86,8 +86,7 @@ namespace ZALNENO
 
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] result = null;
-			result = new byte[8];
+			byte[] result = new byte[8];
 			IntPtr SendPtr = new IntPtr(TA);
 			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 8);
 			return result;

@@ -325,8 +325,7 @@ unsafe public class Timers	: IDisposable
     }
     public byte[] ArrayFromStruct()
     {
-        byte[] bits = null;
-        bits = new byte[sizeof(TIMERS)];
+        byte[] bits = new byte[sizeof(TIMERS)];
         IntPtr myPtr = (IntPtr)TMR;
         System.Runtime.InteropServices.Marshal.Copy(myPtr, bits, 0, sizeof(TIMERS));
         return bits;

@@ -109,8 +109,7 @@ unsafe public class Vdata	: IDisposable
     }
     public byte[] ArrayFromStruct()
     {
-        byte[] bits = null;
-        bits = new byte[sizeof(VDATA)];
+        byte[] bits = new byte[sizeof(VDATA)];
         IntPtr myPtr = (IntPtr)VD;
         System.Runtime.InteropServices.Marshal.Copy(myPtr, bits, 0, sizeof(VDATA));
         return bits;
