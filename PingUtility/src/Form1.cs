@@ -377,11 +377,11 @@ namespace Ping_Utility
             if (SpectrumAnalize) {
                 SpectrumString += temp;
                 // Once a full block of readings has arrived, the next block is requested before
-                // drawing. SpectrumString still holds the current block until DrawStuff has used
+                // drawing. SpectrumString still holds the current block until DrawSpectrum has used
                 // it.
                 if (SpectrumString.Length >= 150 && SpectrumAnalize) {
                     XtendUart.Write("atrm\r\n");
-                    DrawStuff();
+                    DrawSpectrum();
                     SpectrumString = "";
                 }
             } else {
@@ -581,11 +581,8 @@ namespace Ping_Utility
                 }
 
                 if (!NorvizoPing.Checked) {   //Quaroza API style
-                    byte[] vari;
                     ZALNENO.CMD send2610 = new ZALNENO.CMD(digiID, ZALNENO.CMD.Top._DIAG_, ZALNENO.CMD.cmd._Antenna_tx_rx_);
-
-                    vari = send2610.CmdStr();
-                    SendPacket(new API_TX(digiID, 0xFF00, vari));
+                    SendPacket(new API_TX(digiID, 0xFF00, send2610.CmdStr()));
                 } else { //Norvizo ping
                     Norvizo_TX norvizo;
                     if (SuperEx.Checked) {
@@ -602,8 +599,7 @@ namespace Ping_Utility
         }
         public void SendPacket(API_TX TXPacket)
         {
-            String tmpString;
-            tmpString = Encoding.Default.GetString(TXPacket.Data);
+            String tmpString = Encoding.Default.GetString(TXPacket.Data);
             // NULs become '0' and the text is cut to 30 characters, for display in the radio log
             // only.
             tmpString = tmpString.Replace('\0', '0');
@@ -695,7 +691,7 @@ namespace Ping_Utility
                 XtendUart.Write("atrm\r\n");
             }
         }
-        private void DrawStuff()
+        private void DrawSpectrum()
         {
             SolidBrush background = new SolidBrush(SystemColors.Control);
             System.Drawing.Graphics temp = groupBoxSpectrum.CreateGraphics();

@@ -33,8 +33,8 @@ namespace Ping_Utility
                         // 1600, then 40s, then units. Example: 1641 gives 1, 1, 1, so "111"; 100
                         // gives 0, 2, 20, so "02K". Addresses of 64000 and above index past the
                         // table and end in the catch.
-                        string s = ALLs[_DA / (int)1600].ToString();
-                        s += ALLs[(_DA % 1600) / (int)40];
+                        string s = ALLs[_DA / 1600].ToString();
+                        s += ALLs[(_DA % 1600) / 40];
                         s += ALLs[(_DA % 40)];
                         return s;
                     }
@@ -237,8 +237,8 @@ namespace Ping_Utility
                 // Offset 3 and Length are passed, so the range handed to the CRC starts right
                 // after the length field. QuarozaDecoder feeds its CRC with the bytes from the same
                 // point on.
-                Quaroza.CRC _crc = new Quaroza.CRC((UInt16)0xFFFF);
-                UInt16 _checksum = (UInt16)_crc.crctable(_packet, 3, (int)Length);
+                Quaroza.CRC _crc = new Quaroza.CRC(0xFFFF);
+                UInt16 _checksum = _crc.crctable(_packet, 3, Length);
                 // High byte first, matching how QuarozaDecoder rebuilds the value in Checksum1 and
                 // Checksum2.
                 _packet[_data.Length + 8] = (byte)((_checksum >> 8) & 0xFF);
@@ -327,8 +327,8 @@ namespace Ping_Utility
                         // Same base-40 three-character packing as API_TX.DestinationID. Values of
                         // 64000 and above, or negative values, end in "???".
                         string ALLs = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^  ";
-                        string s = ALLs[_SA / (int)1600].ToString();
-                        s += ALLs[(_SA % 1600) / (int)40];
+                        string s = ALLs[_SA / 1600].ToString();
+                        s += ALLs[(_SA % 1600) / 40];
                         s += ALLs[(_SA % 40)];
                         return s;
                     }
@@ -498,13 +498,13 @@ namespace Ping_Utility
 
                     #region Standard Message
                     case ReceiveState.LengthMSB:
-                        this.Length = (int)CurrentByte;
+                        this.Length = CurrentByte;
                         this.PacketState = ReceiveState.LengthLSB;
                         break;
 
                     case ReceiveState.LengthLSB:
                         this.Length <<= 8;
-                        this.Length += (int)CurrentByte;
+                        this.Length += CurrentByte;
                         if (this.Length > MaxLength)
                         {
                             PacketErrorEvent(PacketError.ByteLength);
@@ -517,7 +517,7 @@ namespace Ping_Utility
                     case ReceiveState.ID:
                         // The checksum sum starts at the API ID byte, the first byte the sender
                         // covers.
-                        this.API_Identifier = this.Checksum = (int)CurrentByte;
+                        this.API_Identifier = this.Checksum = CurrentByte;
                         if (this.API_Identifier == 0x89) //fram acknowledgment
                         {
                             this.PacketState = ReceiveState.FrameID;
@@ -533,16 +533,16 @@ namespace Ping_Utility
                         break;
 
                     case ReceiveState.SourceMSB:
-                        this.Source_Address = (int)CurrentByte;
+                        this.Source_Address = CurrentByte;
                         this.PacketState = ReceiveState.SourceLSB;
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         break;
 
                     case ReceiveState.SourceLSB:
                         this.Source_Address <<= 8;
-                        this.Source_Address += (int)CurrentByte;
+                        this.Source_Address += CurrentByte;
                         this.PacketState = ReceiveState.RSSI;
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         break;
 
                     case ReceiveState.RSSI:
@@ -550,13 +550,13 @@ namespace Ping_Utility
                         // becomes -80.
                         this.RSSI = -(int)CurrentByte;
                         this.PacketState = ReceiveState.ACK;
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         break;
 
                     case ReceiveState.ACK:
-                        this.Options = (int)CurrentByte;
+                        this.Options = CurrentByte;
                         this.PacketState = ReceiveState.Receive;
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         this.RF_Data = new System.IO.MemoryStream();
                         // The ID, source (2), RSSI and option bytes already make up 5 of the
                         // Length bytes, so the count starts there and Receive stops when the data
@@ -569,14 +569,14 @@ namespace Ping_Utility
                     case ReceiveState.Receive:
                         this.ByteCount++;
                         this.RF_Data.WriteByte(CurrentByte);
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         if (this.ByteCount == this.Length)
                             this.PacketState = ReceiveState.Checksum;
                         break;
 
 
                     case ReceiveState.Checksum:
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         // Only the low byte matters. A valid frame sums, checksum included, to
                         // 0xFF.
                         this.Checksum &= 0xFF;
@@ -595,19 +595,19 @@ namespace Ping_Utility
 
                     #region TX_Status
                     case ReceiveState.FrameID:
-                        this.FrameID = (int)CurrentByte;
+                        this.FrameID = CurrentByte;
                         this.PacketState = ReceiveState.StatusACK;
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         break;
 
                     case ReceiveState.StatusACK:
-                        this.TXstatus = (int)CurrentByte;
+                        this.TXstatus = CurrentByte;
                         this.PacketState = ReceiveState.StatusChecksum;
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         break;
 
                     case ReceiveState.StatusChecksum:
-                        this.Checksum += (int)CurrentByte;
+                        this.Checksum += CurrentByte;
                         this.Checksum &= 0xFF;
                         if (this.Checksum == 0xFF)
                         {
@@ -714,7 +714,7 @@ namespace Ping_Utility
                 Checksum2
             };
 
-            private Quaroza.CRC MyCrc = new Quaroza.CRC((UInt16)0xFFFF);
+            private Quaroza.CRC MyCrc = new Quaroza.CRC(0xFFFF);
             private ReceiveState PacketState;
             private int Length;
             private int Source_Address;
@@ -777,13 +777,13 @@ namespace Ping_Utility
                         break;
 
                     case ReceiveState.LengthMSB:
-                        Length = (int)CurrentByte;
+                        Length = CurrentByte;
                         PacketState = ReceiveState.LengthLSB;
                         break;
 
                     case ReceiveState.LengthLSB:
                         Length <<= 8;
-                        Length += (int)CurrentByte;
+                        Length += CurrentByte;
                         if (Length > MaxLength)
                         {
                             PacketErrorEvent(PacketError.ByteLength);
@@ -797,27 +797,27 @@ namespace Ping_Utility
                         break;
 
                     case ReceiveState.SourceMSB:
-                        Source_Address = (int)CurrentByte;
+                        Source_Address = CurrentByte;
                         PacketState = ReceiveState.SourceLSB;
                         MyCrc.WriteStream(CurrentByte);
                         break;
 
                     case ReceiveState.SourceLSB:
                         Source_Address <<= 8;
-                        Source_Address += (int)CurrentByte;
+                        Source_Address += CurrentByte;
                         PacketState = ReceiveState.DT_MSB;
                         MyCrc.WriteStream(CurrentByte);
                         break;
 
                     case ReceiveState.DT_MSB:
-                        Destination_Address = (int)CurrentByte;
+                        Destination_Address = CurrentByte;
                         PacketState = ReceiveState.DT_LSB;
                         MyCrc.WriteStream(CurrentByte);
                         break;
 
                     case ReceiveState.DT_LSB:
                         Destination_Address <<= 8;
-                        Destination_Address += (int)CurrentByte;
+                        Destination_Address += CurrentByte;
                         PacketState = ReceiveState.SubDelimiter;
                         MyCrc.WriteStream(CurrentByte);
                         break;
@@ -831,10 +831,10 @@ namespace Ping_Utility
                             MyCrc.WriteStream(CurrentByte);
                             // Source (2), destination (2) and the marker already make up 5 of the
                             // Length bytes. A frame with no data goes straight to its CRC.
-                            ByteCount = (int)5;
+                            ByteCount = 5;
                             RF_Data = new System.IO.MemoryStream();
                             PacketState = ReceiveState.Receive;
-                            if (ByteCount >= (int)(Length))
+                            if (ByteCount >= Length)
                                 PacketState = ReceiveState.Checksum1;
                             break;
                         }
@@ -846,7 +846,7 @@ namespace Ping_Utility
                         ByteCount++;
                         RF_Data.WriteByte(CurrentByte);
                         MyCrc.WriteStream(CurrentByte);
-                        if (ByteCount >= (int)(Length))
+                        if (ByteCount >= Length)
                             PacketState = ReceiveState.Checksum1;
                         break;
 
@@ -863,7 +863,7 @@ namespace Ping_Utility
                         {
                             // A frame with a good CRC but another destination is dropped without
                             // an error event.
-                            if ((Destination_Address == (int)0xFF00) || (Destination_Address == Filter))
+                            if ((Destination_Address == 0xFF00) || (Destination_Address == Filter))
                             {
                                 // No RSSI or option byte exists in this format, so the packet
                                 // carries -110 and 0.
