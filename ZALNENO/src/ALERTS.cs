@@ -33,13 +33,13 @@ namespace ZALNENO
 
         public unsafe ALERTS(Byte[] ByteArray, int offset)
         {
-            Alerts = (_Alerts*)Marshal.AllocHGlobal(8);
+            Alerts = (_Alerts*)Marshal.AllocHGlobal(SizeOf());
             FillFromArray(ByteArray, offset);
         }
 
         public unsafe ALERTS(UInt64 Fill)
         {
-            Alerts = (_Alerts*)Marshal.AllocHGlobal(8);
+            Alerts = (_Alerts*)Marshal.AllocHGlobal(SizeOf());
             Alerts->AllBits = Fill;
         }
 
@@ -49,7 +49,7 @@ namespace ZALNENO
         /// </summary>
         public unsafe ALERTS()
         {
-            Alerts = (_Alerts*)Marshal.AllocHGlobal(8);
+            Alerts = (_Alerts*)Marshal.AllocHGlobal(SizeOf());
         }
 
         private void Destruct()
@@ -76,12 +76,12 @@ namespace ZALNENO
         /// </summary>
         public unsafe void FillFromArray(Byte[] ByteArray, Int32 offset)
         {
-            if (ByteArray.Length != (offset + 8))
+            if (ByteArray.Length != (offset + SizeOf()))
             {
-                throw new Exception("Length must be " + 8);
+                throw new Exception("Length must be " + SizeOf());
             }
             System.IntPtr ptr_Alerts = (IntPtr)Alerts;
-            System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, ptr_Alerts, 8);
+            System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, ptr_Alerts, SizeOf());
         }
 
         /// <summary>
@@ -89,10 +89,10 @@ namespace ZALNENO
         /// </summary>
         public unsafe Byte[] ArrayFromStruct()
         {
-            byte[] ByteArray = new byte[8];
+            byte[] ByteArray = new byte[SizeOf()];
             byte[] ArrayFromStruct;
             System.IntPtr ptr_Alerts = (IntPtr)Alerts;
-            System.Runtime.InteropServices.Marshal.Copy(ptr_Alerts, ByteArray, 0, 8);
+            System.Runtime.InteropServices.Marshal.Copy(ptr_Alerts, ByteArray, 0, SizeOf());
             ArrayFromStruct = ByteArray;
             return ArrayFromStruct;
         }

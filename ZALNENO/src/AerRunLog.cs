@@ -161,7 +161,7 @@ namespace ZALNENO
             /// </summary>
             public unsafe AerRunLog()
             {
-                LogItem = (_Aerator_Run_Log*)Marshal.AllocHGlobal(0x88);
+                LogItem = (_Aerator_Run_Log*)Marshal.AllocHGlobal(SizeOf());
             }
 
             private void Destruct()
@@ -229,12 +229,12 @@ namespace ZALNENO
             {
                 // The record must end the array exactly. For offset 10 the array must be 146 bytes
                 // long.
-                if (ByteArray.Length != offset + 0x88)
+                if (ByteArray.Length != offset + SizeOf())
                 {
                     throw new Exception("Length must be " + 0x88 + offset);
                 }
                 System.IntPtr ptr_LogItem = (IntPtr)(LogItem);
-                System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, ptr_LogItem, 0x88);
+                System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, ptr_LogItem, SizeOf());
             }
 
             /// <summary>
@@ -242,22 +242,22 @@ namespace ZALNENO
             /// </summary>
             public unsafe void CopyIn(Byte[] ByteArray)
             {
-                if (ByteArray.Length != 0x88)
+                if (ByteArray.Length != SizeOf())
                 {
-                    throw new Exception("Length must be " + 0x88);
+                    throw new Exception("Length must be " + SizeOf());
                 }
                 System.IntPtr ptr_LogItem = (IntPtr)(LogItem);
-                System.Runtime.InteropServices.Marshal.Copy(ByteArray, 0, ptr_LogItem, 0x88);
+                System.Runtime.InteropServices.Marshal.Copy(ByteArray, 0, ptr_LogItem, SizeOf());
             }
 
             public unsafe Byte[] CopyOut
             {
                 get
                 {
-                    byte[] ByteArray = new byte[0x88];
+                    byte[] ByteArray = new byte[SizeOf()];
                     byte[] CopyOut;
                     System.IntPtr ptr_LogItem = (IntPtr)(LogItem);
-                    System.Runtime.InteropServices.Marshal.Copy(ptr_LogItem, ByteArray, 0, 0x88);
+                    System.Runtime.InteropServices.Marshal.Copy(ptr_LogItem, ByteArray, 0, SizeOf());
                     CopyOut = ByteArray;
                     return CopyOut;
                 }

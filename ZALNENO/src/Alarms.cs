@@ -17,13 +17,13 @@ namespace ZALNENO
         {
             // Allocates exactly SizeOf() bytes of unmanaged memory. This block is owned by this
             // instance and released only through Dispose.
-            Alarms = (_Alarms*)Marshal.AllocHGlobal(8);
+            Alarms = (_Alarms*)Marshal.AllocHGlobal(SizeOf());
             FillFromArray(ByteArray, offset);
         }
 
         public ALARMS(ulong Fill)
         {
-            Alarms = (_Alarms*)Marshal.AllocHGlobal(8);
+            Alarms = (_Alarms*)Marshal.AllocHGlobal(SizeOf());
             *(ulong*)Alarms = Fill;
         }
 
@@ -31,7 +31,7 @@ namespace ZALNENO
         {
             // Memory from AllocHGlobal is not zeroed. All alarm bits are undefined until Allbits
             // or FillFromArray sets them.
-            Alarms = (_Alarms*)Marshal.AllocHGlobal(8);
+            Alarms = (_Alarms*)Marshal.AllocHGlobal(SizeOf());
         }
 
         private void Destruct()
@@ -61,7 +61,7 @@ namespace ZALNENO
             // The length check requires the data to end exactly at the end of the array, not
             // merely to have 8 bytes available. An 8-byte array needs offset 0, and a 20-byte
             // array needs offset 12.
-            if (ByteArray.Length != offset + 8)
+            if (ByteArray.Length != offset + SizeOf())
             {
                 throw new Exception("Length must be " + SizeOf());
             }
@@ -70,7 +70,7 @@ namespace ZALNENO
                 IntPtr p = new IntPtr(Alarms);
                 // Copies bytes from the array in order, so array byte 0 becomes the lowest byte of
                 // bits[0].
-                Marshal.Copy(ByteArray, offset, p, 8);
+                Marshal.Copy(ByteArray, offset, p, SizeOf());
             }
         }
 
@@ -80,10 +80,10 @@ namespace ZALNENO
         /// </summary>
         public byte[] ArrayFromStruct()
         {
-            byte[] a = new byte[8];
+            byte[] a = new byte[SizeOf()];
             
             IntPtr p = new IntPtr(Alarms);
-            Marshal.Copy(p, a, 0, 8);
+            Marshal.Copy(p, a, 0, SizeOf());
    
 
             return a;

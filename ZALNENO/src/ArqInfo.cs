@@ -9,13 +9,13 @@ namespace ZALNENO
         private int length;
 
         public unsafe ArqInfo(byte[] ByteArray, int offset) {
-            LogItems = (_ARQinfo*)Marshal.AllocHGlobal(24).ToPointer();
+            LogItems = (_ARQinfo*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
             length = 12;
             FillBlockFromArray(ByteArray, offset);
         }
 
         public unsafe ArqInfo() {
-            LogItems = (_ARQinfo*)Marshal.AllocHGlobal(24).ToPointer();
+            LogItems = (_ARQinfo*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
             length = 12;
         }
 
@@ -84,12 +84,12 @@ namespace ZALNENO
         }
         public unsafe void FillBlockFromArray(byte[] ByteArray, int offset)
         {
-            if (ByteArray.Length - offset != 24)
+            if (ByteArray.Length - offset != SizeOf())
             {
-                throw new Exception("Length must be " + (24));
+                throw new Exception("Length must be " + SizeOf());
             }
             IntPtr ptr = new IntPtr((void*)LogItems);
-            Marshal.Copy(ByteArray, offset, ptr, 24);
+            Marshal.Copy(ByteArray, offset, ptr, SizeOf());
         }
 
         #region " IDisposable Support "

@@ -12,12 +12,12 @@ namespace ZALNENO
         BuoyRunLog* BRL;
         public unsafe BuoyLog(Byte[] ByteArray, int offset)
         {
-            BRL = (BuoyRunLog*)Marshal.AllocHGlobal(256).ToPointer();
+            BRL = (BuoyRunLog*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
             FillFromArray(ByteArray, offset);
         }
         public unsafe BuoyLog()
         {
-            BRL = (BuoyRunLog*)Marshal.AllocHGlobal(256).ToPointer();
+            BRL = (BuoyRunLog*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
         }
         void UnmanagedDispose()
         {
@@ -41,20 +41,20 @@ namespace ZALNENO
 
             // The source must end exactly at offset plus 256 bytes, the same rule as the settings
             // block.
-            if (ByteArray.Length != offset+256)
-                throw new Exception("Length must be " + 256u);
+            if (ByteArray.Length != offset+SizeOf())
+                throw new Exception("Length must be " + SizeOf());
 
             IntPtr ptr = new IntPtr(BRL);
-            Marshal.Copy(ByteArray, offset, ptr, 256);
+            Marshal.Copy(ByteArray, offset, ptr, SizeOf());
         }
         /// <summary>
         /// Returns a new 256-byte copy on every read, so changing it does not affect the log.
         /// </summary>
         public byte[] CopyOut{
             get{
-                byte[] output = new byte[256];
+                byte[] output = new byte[SizeOf()];
                 IntPtr ptr = new IntPtr(BRL);
-                Marshal.Copy(ptr, output, 0, 256);
+                Marshal.Copy(ptr, output, 0, SizeOf());
                 return (output);
             }
         }

@@ -31,7 +31,7 @@ public class Limits : IDisposable
         // reports LimitsReady.
         IsFilled = false;
         int x;
-        LS = (LimitSettings *)Marshal.AllocHGlobal(34);
+        LS = (LimitSettings *)Marshal.AllocHGlobal(SizeOf());
         BuoyService = new _Item[2];
         CableTemp = new _Item[2];
         CableProbe = new _Item[2];
@@ -69,8 +69,8 @@ public class Limits : IDisposable
     {
         IsFilled = false;
         int x;
-        LS = (LimitSettings *)Marshal.AllocHGlobal(34);
-        Module1.memset(LS, 0, 34);
+        LS = (LimitSettings *)Marshal.AllocHGlobal(SizeOf());
+        Module1.memset(LS, 0, (uint)SizeOf());
         BuoyService = new _Item[2];
         CableTemp = new _Item[2];
         CableProbe = new _Item[2];
@@ -115,20 +115,20 @@ public class Limits : IDisposable
     {
         // As with SetPoints, the array must end exactly at offset + 34. On a wrong length this
         // throws and IsFilled is not changed.
-        if (ByteArray.Length != offset + 34)
-            throw new Exception("Length must be " + (uint)34);
+        if (ByteArray.Length != offset + SizeOf())
+            throw new Exception("Length must be " + SizeOf());
         IntPtr myPtr = new IntPtr(LS);
-        Marshal.Copy(ByteArray, offset, myPtr, 34);
+        Marshal.Copy(ByteArray, offset, myPtr, SizeOf());
         // Set only after the copy has completed.
         IsFilled = true;
     }
 
     public unsafe byte[] ArrayFromStruct()
     {
-        byte[] ByteArray = new byte[34];
+        byte[] ByteArray = new byte[SizeOf()];
 
         IntPtr myPtr = new IntPtr(LS);
-        Marshal.Copy(myPtr, ByteArray, 0, 34);
+        Marshal.Copy(myPtr, ByteArray, 0, SizeOf());
         return ByteArray;
     }
     #endregion
@@ -162,7 +162,7 @@ public class Limits : IDisposable
     /// </summary>
     public unsafe void SetCRC()
     {
-        *(ushort *)((byte *)LS + 32) = UTLS.ComputeChecksum((sbyte*)LS, (uint)32);
+        *(ushort *)((byte *)LS + 32) = UTLS.ComputeChecksum((sbyte*)LS, 32);
     }
     #endregion
     #region                   Descrutors

@@ -15,15 +15,15 @@ namespace ZALNENO
 		public unsafe PicSettings(byte[] ByteArray, int offset)
 			: base()
 		{
-			LS = (LocalSettings*)@new(220);
+			LS = (LocalSettings*)@new((uint)SizeOf());
 			FillFromArray(ByteArray, offset);
 		}
 
 		public unsafe PicSettings()
 			: base()
 		{
-			LS = (LocalSettings*)@new(220);
-			memset(LS, 0, 220);
+			LS = (LocalSettings*)@new((uint)SizeOf());
+			memset(LS, 0, (uint)SizeOf());
 		}
 
 		private void Destruct()
@@ -48,22 +48,22 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe void FillFromArray(byte[] ByteArray, int offset)
 		{
-			if (ByteArray.Length != (offset + 220))
+			if (ByteArray.Length != (offset + SizeOf()))
 			{
-				throw new Exception("Length must be " + 220);
+				throw new Exception("Length must be " + SizeOf());
 			}
 			else
 			{
 				IntPtr RecvPtr = new IntPtr(LS);
-				System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, RecvPtr, 220);
+				System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, RecvPtr, SizeOf());
 			}
 		}
 
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] result = new byte[220];
+			byte[] result = new byte[SizeOf()];
 			IntPtr SendPtr = new IntPtr(LS);
-			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 220);
+			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, SizeOf());
 			return result;
 		}
 

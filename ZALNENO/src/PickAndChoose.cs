@@ -143,7 +143,7 @@ namespace ZALNENO
         {
             // Both constructors allocate the same 72 bytes and wire up the same pointers. A change
             // to the layout must be made in both places.
-            PACS = (PickAndChooseSettings*)Marshal.AllocHGlobal(72).ToPointer();
+            PACS = (PickAndChooseSettings*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
 
             for (int i = 0; i < 2; i++)
             {
@@ -180,8 +180,8 @@ namespace ZALNENO
         }
         public unsafe PickAndChoose()
         {
-            PACS = (PickAndChooseSettings*)Marshal.AllocHGlobal(72).ToPointer();
-            Module1.memset(PACS, 0, 72);
+            PACS = (PickAndChooseSettings*)Marshal.AllocHGlobal(SizeOf()).ToPointer();
+            Module1.memset(PACS, 0, (uint)SizeOf());
 
             for (int i = 0; i < 2; i++)
             {
@@ -240,21 +240,21 @@ namespace ZALNENO
 
             // The array must end exactly at offset plus 72 bytes. A longer buffer with trailing
             // data is rejected, not truncated.
-            if (ByteArray.Length != offset+72)
-                throw new Exception("Length must be " + 72u);
+            if (ByteArray.Length != offset+SizeOf())
+                throw new Exception("Length must be " + SizeOf());
 
             IntPtr ptr = new IntPtr(PACS);
-            Marshal.Copy(ByteArray, offset, ptr, 72);
+            Marshal.Copy(ByteArray, offset, ptr, SizeOf());
             // IsFilled is never cleared, so it only records that a fill happened at some point.
             IsFilled = true;
         }
         public unsafe Byte[] ArrayFromStruct()
         {
 
-            Byte[] output = new byte[72];
+            Byte[] output = new byte[SizeOf()];
 
             IntPtr ptr = new IntPtr(PACS);
-            Marshal.Copy(ptr, output, 0, 72);
+            Marshal.Copy(ptr, output, 0, SizeOf());
             return (output);
         }
 

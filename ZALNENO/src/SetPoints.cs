@@ -33,8 +33,8 @@ public class SetPoints : IDisposable
     {
         // The whole block is one 176-byte unmanaged buffer, and every accessor object created
         // below keeps a raw pointer into it. Those accessors must not be used after Dispose.
-        MySetPoints = (SETPOINTSETTINGS*)Marshal.AllocHGlobal(176);
-        Module1.memset(MySetPoints, 0, 176);
+        MySetPoints = (SETPOINTSETTINGS*)Marshal.AllocHGlobal(SizeOf());
+        Module1.memset(MySetPoints, 0, (uint)SizeOf());
         Aerator = new _Aerator[12];
         Tractor = new _SetPoint[3];
         Period = new _TP[4];
@@ -80,10 +80,10 @@ public class SetPoints : IDisposable
     /// </summary>
     public unsafe void FillFromArray(byte [] ByteArray,int offset)
     {
-        if (ByteArray.Length != offset + 176)
-            throw new Exception("Length must be " + (uint)176);
+        if (ByteArray.Length != offset + SizeOf())
+            throw new Exception("Length must be " + SizeOf());
         IntPtr myPtr = new IntPtr(MySetPoints);
-        Marshal.Copy(ByteArray, offset, myPtr, 176);
+        Marshal.Copy(ByteArray, offset, myPtr, SizeOf());
     }
 
     /// <summary>
@@ -91,10 +91,10 @@ public class SetPoints : IDisposable
     /// </summary>
     public unsafe byte[]ArrayFromStruct()
     {
-        byte[] ByteArray = new byte[176];
+        byte[] ByteArray = new byte[SizeOf()];
         
         IntPtr myPtr = new IntPtr(MySetPoints);
-        Marshal.Copy(myPtr, ByteArray, 0, 176);
+        Marshal.Copy(myPtr, ByteArray, 0, SizeOf());
         return ByteArray;
     }
     #endregion
@@ -105,7 +105,7 @@ public class SetPoints : IDisposable
     /// </summary>
     public unsafe bool CrcValid()
     {
-        ushort CRC = UTLS.ComputeChecksum((sbyte*)MySetPoints, (uint)172);
+        ushort CRC = UTLS.ComputeChecksum((sbyte*)MySetPoints, 172);
         if (CRC == *(ushort*)((byte *)MySetPoints + 172))
             return true;
         else
@@ -118,7 +118,7 @@ public class SetPoints : IDisposable
     /// </summary>
     public unsafe void SetCRC()
     {
-        *(ushort*)((byte*)MySetPoints + 172) = UTLS.ComputeChecksum((sbyte*)MySetPoints, (uint)172);
+        *(ushort*)((byte*)MySetPoints + 172) = UTLS.ComputeChecksum((sbyte*)MySetPoints, 172);
     }
     #endregion
     #region                   Property Routines

@@ -17,7 +17,7 @@ namespace ZALNENO
 		public unsafe TempAdjust(byte[] ByteArray, int offset)
 			: base()
 		{
-			TA = (TempAdjustment*)@new(8);
+			TA = (TempAdjustment*)@new((uint)SizeOf());
 			int i;
 
 			Temp = new _Item[2];
@@ -36,7 +36,7 @@ namespace ZALNENO
 		public unsafe TempAdjust()
 			: base()
 		{
-			TA = (TempAdjustment*)@new(8);
+			TA = (TempAdjustment*)@new((uint)SizeOf());
 			int i;
 
 			Temp = new _Item[2];
@@ -73,22 +73,22 @@ namespace ZALNENO
 		/// </summary>
 		public unsafe void FillFromArray(byte[] ByteArray, int offset)
 		{
-			if (ByteArray.Length != (offset + 8))
+			if (ByteArray.Length != (offset + SizeOf()))
 			{
-				throw new Exception("Length must be " + 8);
+				throw new Exception("Length must be " + SizeOf());
 			}
 			else
 			{
 				IntPtr RecvPtr = new IntPtr(TA);
-				System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, RecvPtr, 8);
+				System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, RecvPtr, SizeOf());
 			}
 		}
 
 		public unsafe byte[] ArrayFromStruct()
 		{
-			byte[] result = new byte[8];
+			byte[] result = new byte[SizeOf()];
 			IntPtr SendPtr = new IntPtr(TA);
-			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, 8);
+			System.Runtime.InteropServices.Marshal.Copy(SendPtr, result, 0, SizeOf());
 			return result;
 		}
 
