@@ -231,7 +231,7 @@ namespace ZALNENO
                 // long.
                 if (ByteArray.Length != offset + SizeOf())
                 {
-                    throw new Exception("Length must be " + 0x88 + offset);
+                    throw new Exception("Length must be " + SizeOf() + offset);
                 }
                 System.IntPtr ptr_LogItem = (IntPtr)(LogItem);
                 System.Runtime.InteropServices.Marshal.Copy(ByteArray, offset, ptr_LogItem, SizeOf());
